@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+using SARTraining.App.ViewModels;
+
+namespace SARTraining.App.Views.Pages;
+
+public partial class InstructorPage : Page
+{
+    /// <summary>
+    /// Elements built by InitializeComponent inherit the DataContext, so their bindings read from
+    /// this view model.
+    /// </summary>
+    public InstructorPage(InstructorViewModel viewModel)
+    {
+        InitializeComponent();
+        DataContext = viewModel;
+    }
+}

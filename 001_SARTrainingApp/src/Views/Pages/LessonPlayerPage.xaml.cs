@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+using SARTraining.App.ViewModels;
+
+namespace SARTraining.App.Views.Pages;
+
+public partial class LessonPlayerPage : Page
+{
+    /// <summary>
+    /// Elements built from the markup inherit the DataContext, so their bindings resolve against
+    /// this view model.
+    /// </summary>
+    public LessonPlayerPage(LessonPlayerViewModel viewModel)
+    {
+        InitializeComponent();
+        DataContext = viewModel;
+    }
+}

@@ -1,0 +1,11 @@
+namespace SARTraining.Core.Models;
+
+public enum IncidentStatus
+{
+    /// <summary>
+    /// Active is first, so it is the default value.
+    /// </summary>
+    Active,
+    Closed,
+    Cancelled
+}

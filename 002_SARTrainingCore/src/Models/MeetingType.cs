@@ -1,0 +1,14 @@
+namespace SARTraining.Core.Models;
+
+public enum MeetingType
+{
+    /// <summary>
+    /// Other is the catch-all for meetings not listed.
+    /// </summary>
+    Business,
+    Board,
+    Training,
+    Committee,
+    Officer,
+    Other
+}

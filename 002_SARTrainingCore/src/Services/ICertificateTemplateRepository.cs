@@ -1,0 +1,7 @@
+namespace SARTraining.Core.Services;
+
+public interface ICertificateTemplateRepository
+{
+    TemplateSet Load();
+    void Save(TemplateSet set);
+}
