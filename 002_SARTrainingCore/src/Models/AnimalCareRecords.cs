@@ -3,26 +3,6 @@ using System.ComponentModel.DataAnnotations;
 namespace SARTraining.Core.Models;
 
 /// <summary>
-/// Says whether a certification belongs to the handler or the animal.
-/// </summary>
-public enum CertSubject { Handler, Animal }
-
-public enum MaintenanceDueStatus { Ok, DueSoon, Overdue, NotScheduled }
-
-public enum HealthRecordType
-{
-    Exam,
-    /// <summary>
-    /// Display names override the enum name in the UI; the stored value stays the member name.
-    /// </summary>
-    [Display(Name = "Shot")] Vaccination,
-    Treatment,
-    Weight,
-    Medication,
-    [Display(Name = "Dental Work")] Dental
-}
-
-/// <summary>
 /// A certification held by the handler or by an animal. A null expiry marks a credential
 /// that never expires.
 /// </summary>

@@ -3,7 +3,7 @@ namespace SARTraining.Core.Models;
 public enum BloodType
 {
     /// <summary>
-    /// Unknown is first, so it is the default value.
+    /// Unknown is first so a new record's default value means "not recorded".
     /// </summary>
     Unknown,
     OPositive,

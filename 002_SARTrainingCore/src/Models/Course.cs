@@ -11,7 +11,7 @@ public class Course
 
     public string Subtitle { get; set; } = string.Empty;
     public string Description { get; set; } = string.Empty;
-    public CourseLevel Level { get; set; } = CourseLevel.Beginner;
+    public CourseLevel Level { get; set; } = CourseLevel.Fundamentals;
 
     /// <summary>Multi-select — the roles this course targets.</summary>
     public List<LearnerRole> TargetRoles { get; set; } = new();

@@ -1,14 +1,5 @@
 namespace SARTraining.Core.Models;
 
-/// <summary>One bar/row in a per-incident-type, per-responder, or per-agency breakdown — count plus the
-/// share of the period total.</summary>
-public class IncidentStatRow
-{
-    public string Label { get; set; } = string.Empty;
-    public int Count { get; set; }
-    public double Percent { get; set; }
-}
-
 /// <summary>One month of the trend chart — runs and responder-hours logged that month.</summary>
 public record DeploymentTrendPoint(string Label, int Runs, double Hours);
 

@@ -11,5 +11,7 @@ public enum DonationKind
     Card,
     Online,
     InKind,
-    Grant
+    Grant,
+    PayrollDeduction,
+    Other
 }

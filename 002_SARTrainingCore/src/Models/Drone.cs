@@ -25,7 +25,7 @@ public class Drone
     public string FaaRegistration { get; set; } = string.Empty;
 
     public DroneType Type { get; set; } = DroneType.Multirotor;
-    public DroneStatus Status { get; set; } = DroneStatus.Ready;
+    public DroneStatus Status { get; set; } = DroneStatus.InService;
 
     /// <summary>Manufacturer's stated max flight time in minutes — null when unknown/not entered.</summary>
     public int? MaxFlightMinutes { get; set; }
@@ -78,8 +78,8 @@ public class Drone
     /// </summary>
     public DateTime? LastFlownOn => FlightLogs.Count > 0 ? FlightLogs.Max(f => f.Date) : null;
 
-    /// <summary>True for the two "needs attention" states only — NeedsService and Grounded.</summary>
-    public bool NeedsAttention => Status is DroneStatus.NeedsService or DroneStatus.Grounded;
+    /// <summary>True for the two "needs attention" states only — Maintenance and Grounded.</summary>
+    public bool NeedsAttention => Status is DroneStatus.Maintenance or DroneStatus.Grounded;
 
     /// <summary>A compact capability summary for the card/table view — "Thermal · Zoom", etc., or "RGB" when
     /// nothing's flagged.</summary>

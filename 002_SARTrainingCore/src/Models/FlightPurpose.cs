@@ -12,5 +12,6 @@ public enum FlightPurpose
     Recon,
     Training,
     Maintenance,
-    Other
+    Other,
+    Damage
 }

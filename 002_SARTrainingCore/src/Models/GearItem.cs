@@ -19,7 +19,7 @@ public class GearItem
 
     public string AssetTag { get; set; } = string.Empty;
 
-    public GearStatus Status { get; set; } = GearStatus.Ready;
+    public GearStatus Status { get; set; } = GearStatus.Available;
     public GearCondition Condition { get; set; } = GearCondition.Good;
 
     /// <summary>Free-text location (where the item physically is — a vault, locker, truck bed).</summary>

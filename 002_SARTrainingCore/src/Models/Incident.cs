@@ -79,13 +79,16 @@ public class Incident
     public string DisplayTitle => string.IsNullOrWhiteSpace(Number) ? Title : $"{Number} · {Title}";
 }
 
-/// <summary>One labeled line in an <see cref="IncidentReport"/> breakdown.</summary>
+/// <summary>One labeled line in an <see cref="IncidentReport"/> breakdown; also one bar/row in a
+/// per-incident-type, per-responder, or per-agency breakdown — count plus the share of the period total.</summary>
 public class IncidentStatRow
 {
-    public string Label { get; init; } = string.Empty;
+    public string Label { get; set; } = string.Empty;
     public int Incidents { get; set; }
     public double Hours { get; set; }
     public double Miles { get; set; }
+    public int Count { get; set; }
+    public double Percent { get; set; }
 }
 
 /// <summary>Activity over a date range — incidents, responder hours and miles — broken out by

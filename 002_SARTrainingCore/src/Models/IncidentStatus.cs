@@ -7,5 +7,6 @@ public enum IncidentStatus
     /// </summary>
     Active,
     Closed,
-    Cancelled
+    Cancelled,
+    Draft
 }

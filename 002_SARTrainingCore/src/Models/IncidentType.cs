@@ -10,5 +10,6 @@ public enum IncidentType
     Recovery,
     Standby,
     PublicAssist,
-    Other
+    Other,
+    Damage
 }

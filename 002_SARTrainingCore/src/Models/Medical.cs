@@ -4,18 +4,6 @@ using System.Linq;
 
 namespace SARTraining.Core.Models;
 
-/// <summary>
-/// Unknown is first so a new record's default value means "not recorded".
-/// </summary>
-public enum BloodType
-{
-    Unknown,
-    OPositive, ONegative,
-    APositive, ANegative,
-    BPositive, BNegative,
-    ABPositive, ABNegative
-}
-
 /// <summary>A dated medical exam or physical for a member, with its due/expired status.</summary>
 public class MedicalExam
 {

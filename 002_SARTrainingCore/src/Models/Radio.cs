@@ -72,5 +72,5 @@ public class Radio
     }
 
     /// <summary>True when the radio is not usable as-issued.</summary>
-    public bool NeedsAttention => Status is RadioStatus.Maintenance or RadioStatus.OutOfService;
+    public bool NeedsAttention => Status is RadioStatus.InRepair or RadioStatus.NeedsProgramming;
 }

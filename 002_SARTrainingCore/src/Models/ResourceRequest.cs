@@ -53,10 +53,10 @@ public class ResourceRequest
 
     [JsonIgnore] public string TypeLabel => ResourceLabels.Type(Type);
     /// <summary>
-    /// Every status other than Filled, Cancelled and Closed counts as open, so a newly added status
+    /// Every status other than Filled, Cancelled and Unfilled counts as open, so a newly added status
     /// is open unless it is listed here.
     /// </summary>
-    [JsonIgnore] public bool IsOpen => Status is not (RequestStatus.Filled or RequestStatus.Cancelled or RequestStatus.Closed);
+    [JsonIgnore] public bool IsOpen => Status is not (RequestStatus.Filled or RequestStatus.Cancelled or RequestStatus.Unfilled);
     [JsonIgnore] public bool IsFilled => Status == RequestStatus.Filled;
     [JsonIgnore] public string DisplayItem => string.IsNullOrWhiteSpace(Item) ? "Unspecified resource" : Item;
 }

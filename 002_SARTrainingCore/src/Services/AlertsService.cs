@@ -64,7 +64,7 @@ public class AlertsService : IAlertsService
             foreach (var q in member.Qualifications)
             {
                 // Current certifications and those with no expiry date never produce an alert.
-                if (q.Status == CertificationStatus.Current || q.DaysUntilExpiration is not { } days) continue;
+                if (q.Status == CertificationStatus.Active || q.DaysUntilExpiration is not { } days) continue;
                 alerts.Add(new Alert
                 {
                     Category = "Member Cert",
@@ -97,7 +97,7 @@ public class AlertsService : IAlertsService
         {
             foreach (var c in animal.Certifications)
             {
-                if (c.Status == CertificationStatus.Current || c.DaysUntilExpiration is not { } days) continue;
+                if (c.Status == CertificationStatus.Active || c.DaysUntilExpiration is not { } days) continue;
                 alerts.Add(new Alert
                 {
                     Category = "Animal Cert",
@@ -112,7 +112,7 @@ public class AlertsService : IAlertsService
             {
                 // Health records that are not yet due or already done are skipped before the day
                 // count is checked.
-                if (h.DueStatus == MaintenanceDueStatus.NotDue || h.DueStatus == MaintenanceDueStatus.Done) continue;
+                if (h.DueStatus == MaintenanceDueStatus.Ok || h.DueStatus == MaintenanceDueStatus.NotScheduled) continue;
                 if (h.DaysUntilDue is not { } days) continue;
                 alerts.Add(new Alert
                 {
@@ -207,7 +207,7 @@ public class AlertsService : IAlertsService
         // Career / role credentials (Rangemaster, ICP, training permits…).
         foreach (var c in _credentials.GetAllWithExpiry())
         {
-            if (c.Status == CertificationStatus.Current || c.DaysUntilExpiration is not { } days) continue;
+            if (c.Status == CertificationStatus.Active || c.DaysUntilExpiration is not { } days) continue;
             alerts.Add(new Alert
             {
                 Category = $"{c.OwnerType} Cert",

@@ -13,14 +13,14 @@ public interface IMedicalService
     /// supplied this session.
     /// </summary>
     IReadOnlyList<MedicalRecord> GetRecords();
-    MedicalRecord? GetRecord(Guid memberId);
+    MedicalRecord GetRecord(Guid memberId);
     bool HasRecord(Guid memberId);
     void Save(MedicalRecord record);
     void Delete(Guid memberId);
-    /// <summary>
-    /// Lists the exams that are due, for exam-validity tracking.
-    /// </summary>
+    /// <summary>Examination entries whose expiration has lapsed or falls within the
+    /// warning window — surfaced by the dashboard.</summary>
     IReadOnlyList<MedicalDueItem> ExamsDue();
+    /// <summary>Standard SAR exam types for the picker.</summary>
     IReadOnlyList<string> KnownExamTypes();
     bool IsEncryptionConfigured { get; }
     bool IsUnlocked { get; }

@@ -16,7 +16,7 @@ public interface IMeetingService
     void Delete(Guid id);
     /// <summary>A fresh meeting with defaults.</summary>
     Meeting CreateNew();
-    /// <summary>Hours per attending member across all meetings in the given
-    /// date range.</summary>
+    /// <summary>Sum of meeting hours per member between two dates (inclusive) — fills the
+    /// training-report "Business Meeting" category.</summary>
     IReadOnlyDictionary<Guid, double> MemberHours(DateTime from, DateTime to);
 }

@@ -44,20 +44,20 @@ public class IcsFormService : IIcsFormService
 
     private IcsHeader HeaderFor(Incident inc, string? operationalPeriodOverride = null)
     {
-        // IncidentNumber shows the title when one is set, otherwise the number, while ReportNumber
+        // IncidentName shows the title when one is set, otherwise the number, while IncidentNumber
         // is always the number. Without an override, the period runs from start to close, or to
         // "Ongoing" while CloseTime is null.
         var org = _org.Get();
         return new IcsHeader(
-            IncidentNumber: string.IsNullOrWhiteSpace(inc.Title) ? inc.Number : inc.Title,
-            ReportNumber: inc.Number,
+            IncidentName: string.IsNullOrWhiteSpace(inc.Title) ? inc.Number : inc.Title,
+            IncidentNumber: inc.Number,
             OperationalPeriod: operationalPeriodOverride
                 ?? $"{inc.StartTime:MM/dd/yyyy HHmm} – {inc.CloseTime?.ToString("MM/dd/yyyy HHmm") ?? "Ongoing"}",
-            IncidentCommander: CommanderName(inc),
-            PreparedOnUtc: DateTime.Now,
-            OrganizationDisplayName: org.DisplayName,
-            OrganizationLegalName: org.LegalName,
-            AuthorityHavingJurisdiction: org.AuthorityHavingJurisdiction);
+            PreparedBy: CommanderName(inc),
+            PreparedAt: DateTime.Now,
+            OrgName: org.DisplayName,
+            OrgLegalName: org.LegalName,
+            Ahj: org.AuthorityHavingJurisdiction);
     }
 
     /// <summary>
@@ -86,7 +86,7 @@ public class IcsFormService : IIcsFormService
         var inc = Require(incidentId);
         var team = _org.Get().DisplayName;
         // Responders with no check-in time sort last via DateTime.MaxValue, with ties broken by
-        // name. Line numbers are assigned after sorting and start at 1. Notes carries mileage as
+        // name. Line numbers are assigned after sorting and start at 1. Miles carries mileage as
         // "0.#", so 12.34 prints as "12.3" and 12 as "12".
         var rows = inc.Responders
             .OrderBy(r => r.CheckInTime ?? DateTime.MaxValue)
@@ -94,10 +94,10 @@ public class IcsFormService : IIcsFormService
             .Select((r, i) => new Ics211Row(
                 Line: i + 1,
                 Name: r.MemberName ?? string.Empty,
-                Role: r.Role,
-                AgencyOrTeam: team,
-                CheckIn: r.CheckInTime?.ToString("MM/dd HHmm") ?? string.Empty,
-                Notes: r.Miles?.ToString("0.#") ?? string.Empty))
+                Position: r.Role,
+                HomeAgency: team,
+                CheckInTime: r.CheckInTime?.ToString("MM/dd HHmm") ?? string.Empty,
+                Miles: r.Miles?.ToString("0.#") ?? string.Empty))
             .ToList();
 
         return new Ics211Form(HeaderFor(inc), inc.LocationName, rows);
@@ -135,11 +135,11 @@ public class IcsFormService : IIcsFormService
         // TotalPersonnel counts every responder, so it equals the sum of the resource row counts.
         return new Ics201Form(
             Header: HeaderFor(inc),
-            Location: locParts.Count > 0 ? string.Join("  ·  ", locParts) : string.Empty,
-            Synopsis: string.Join("\n", synopsis),
-            Objectives: objectives,
-            SummaryOfActions: string.Empty,
-            PlanningReference: CommanderName(inc),
+            MapNote: locParts.Count > 0 ? string.Join("  ·  ", locParts) : string.Empty,
+            SituationSummary: string.Join("\n", synopsis),
+            CurrentObjectives: objectives,
+            CurrentActions: string.Empty,
+            IncidentCommander: CommanderName(inc),
             Resources: resources,
             TotalPersonnel: inc.Responders.Count);
     }
@@ -174,9 +174,9 @@ public class IcsFormService : IIcsFormService
 
         return new Ics214Form(
             Header: HeaderFor(inc),
-            UnitTeam: _org.Get().DisplayName,
-            Personnel: personnel,
-            Events: events);
+            UnitName: _org.Get().DisplayName,
+            ResourcesAssigned: personnel,
+            Log: events);
     }
     // -- ICS-205: Incident Radio Communications Plan ------------------------
 
@@ -192,12 +192,12 @@ public class IcsFormService : IIcsFormService
         var rows = _comms.GetChannels()
             .OrderBy(c => c.Number)
             .Select(c => new Ics205Row(
-                RadioChannel: c.Number.ToString(),
+                ChannelNumber: c.Number.ToString(),
                 Zone: c.Zone,
-                Name: c.Name,
-                Assignment: Purpose(c.Notes, c.Zone),
-                RxTone: Combine(c.RxFrequency, c.RxTone),
-                TxTone: Combine(c.TxFrequency, c.TxTone),
+                ChannelName: c.Name,
+                Function: Purpose(c.Notes, c.Zone),
+                RxFreqTone: Combine(c.RxFrequency, c.RxTone),
+                TxFreqTone: Combine(c.TxFrequency, c.TxTone),
                 Mode: c.Mode.ToString(),
                 Remarks: c.Notes))
             .ToList();
@@ -236,11 +236,11 @@ public class IcsFormService : IIcsFormService
 
         return new Ics202Form(
             Header: header,
-            PeriodLabel: label,
+            OperationalPeriodLabel: label,
             Objectives: objectives,
             SafetyMessage: period?.SafetyMessage ?? string.Empty,
             CommsSummary: period?.CommsSummary ?? string.Empty,
-            HasPeriod: period is not null);
+            HasPlan: period is not null);
     }
 
     // == ICS-204: Assignment List ================================================
@@ -267,21 +267,21 @@ public class IcsFormService : IIcsFormService
         var rows = period is null
             ? new List<Ics204Assignment>()
             : period.Assignments.Select(a => new Ics204Assignment(
-                    Personnel: a.DisplayName,
-                    SupervisorName: a.Supervisor,
+                    Name: a.DisplayName,
+                    Supervisor: a.Supervisor,
                     Area: a.Area,
                     Status: Spaced(a.Status.ToString()),
-                    Assignment: a.Assignment,
+                    WorkAssignment: a.Assignment,
                     Resources: a.Resources.Select(r => new Ics204Resource(r.MemberName, r.Role)).ToList()))
                 .ToList();
 
         return new Ics204Form(
             Header: header,
-            PeriodLabel: period?.Label ?? "—",
+            OperationalPeriodLabel: period?.Label ?? "—",
             Assignments: rows,
             SafetyMessage: period?.SafetyMessage ?? string.Empty,
             CommsSummary: period?.CommsSummary ?? string.Empty,
-            HasPeriod: period is not null);
+            HasPlan: period is not null);
     }
     // == ICS-203: Organization Assignment List ====================================
 
@@ -376,12 +376,12 @@ public class IcsFormService : IIcsFormService
         var aircraft = _drones.GetDrones()
             .OrderBy(d => d.Name)
             .Select(d => new Ics220Aircraft(
-                Call: d.Name,
+                CallSign: d.Name,
                 Type: $"{d.Type} · {d.Make} {d.Model}".Trim(),
-                Mission: d.HasThermal ? "Search (thermal)" : "Search / observation",
+                Function: d.HasThermal ? "Search (thermal)" : "Search / observation",
                 Pilot: d.PilotName ?? string.Empty,
                 Status: Spaced(d.Status.ToString()),
-                Notes: d.SensorSummary))
+                Sensors: d.SensorSummary))
             .ToList();
 
         // Air channels are matched by case-insensitive substring: "air" in the zone, name or
@@ -396,7 +396,7 @@ public class IcsFormService : IIcsFormService
             .ToList();
 
         return new Ics220Form(header, period?.Label ?? "—", aircraft, channels,
-            HasAircraft: aircraft.Count > 0);
+            HasData: aircraft.Count > 0);
     }
 
     /// <summary>"InUse" → "In Use" — prettier on paper without a per-status table.</summary>

@@ -2,34 +2,6 @@ using SARTraining.Core.Models;
 
 namespace SARTraining.Core.Services;
 
-public interface IMedicalService
-{
-    bool IsEncryptionConfigured { get; }
-    bool IsUnlocked { get; }
-
-    // PHI protection / unlock
-    string SetupEncryption(string passphrase);
-    bool Unlock(string passphrase);
-    bool UnlockWithRecoveryKey(string recoveryKey);
-    void Lock();
-    void ChangePassphrase(string newPassphrase);
-    string RotateRecoveryKey();
-
-    // CRUD
-    IReadOnlyList<MedicalRecord> GetRecords();
-    MedicalRecord GetRecord(Guid memberId);
-    bool HasRecord(Guid memberId);
-    void Save(MedicalRecord record);
-    void Delete(Guid memberId);
-
-    /// <summary>Examination entries whose expiration has lapsed or falls within the
-    /// warning window — surfaced by the dashboard.</summary>
-    IReadOnlyList<MedicalDueItem> ExamsDue();
-
-    /// <summary>Standard SAR exam types for the picker.</summary>
-    IReadOnlyList<string> KnownExamTypes();
-}
-
 /// <summary>
 /// Member names are not stored with records; every read fills MemberName from the current roster,
 /// so a later roster change shows up on the next read.
@@ -106,7 +78,7 @@ public class MedicalService : IMedicalService
         var items = new List<MedicalDueItem>();
         foreach (var record in GetRecords())
             foreach (var exam in record.Exams)
-                if (exam.Status is CertificationStatus.Expiring
+                if (exam.Status is CertificationStatus.ExpiringSoon
                     or CertificationStatus.Expired)
                     items.Add(new MedicalDueItem(record.MemberId, record.MemberName ?? "Member", exam));
         // Soonest expiry first, so lapsed exams (negative days) lead; exams without a day count

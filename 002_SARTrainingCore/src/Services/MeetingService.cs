@@ -2,19 +2,6 @@ using SARTraining.Core.Models;
 
 namespace SARTraining.Core.Services;
 
-public interface IMeetingService
-{
-    IReadOnlyList<Meeting> GetMeetings();
-    Meeting? GetMeeting(Guid id);
-    void Save(Meeting meeting);
-    void Delete(Guid id);
-    Meeting CreateNew();
-
-    /// <summary>Sum of meeting hours per member between two dates (inclusive) — fills the
-    /// training-report "Business Meeting" category.</summary>
-    IReadOnlyDictionary<Guid, double> MemberHours(DateTime from, DateTime to);
-}
-
 public class MeetingService : IMeetingService
 {
     private readonly IMeetingRepository _repo;

@@ -1,5 +1,4 @@
 using System.Linq;
-using SARTraining.Core.Interfaces;
 using SARTraining.Core.Models;
 
 namespace SARTraining.Core.Services;
@@ -29,7 +28,7 @@ public class ReportBuilderService : IReportBuilderService
     private readonly IReportTemplateRepository _templates;
 
     /// <summary>The sections a builder can request, in display/catalog order.</summary>
-    public IReadOnlyList<(ReportSectionKind Kind, string Label)> Catalog { get; } =
+    public IReadOnlyList<(ReportSectionKind Kind, string DisplayName)> Catalog { get; } =
     [
         (ReportSectionKind.Membership, "Membership"),
         (ReportSectionKind.VolunteerHours, "Volunteer hours"),
@@ -508,5 +507,5 @@ public class ReportBuilderService : IReportBuilderService
     private static DateTime Min(DateTime a, DateTime b) => a <= b ? a : b;
 
     /// <summary>Roster statuses that carry active duty weight on a report ("available/on-call").</summary>
-    internal static bool IsDeployable(Member m) => m.Status is MemberStatus.Active or MemberStatus.Candidate;
+    internal static bool IsDeployable(Member m) => m.Status is MemberStatus.Active or MemberStatus.Probationary;
 }

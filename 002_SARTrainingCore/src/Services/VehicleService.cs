@@ -47,7 +47,7 @@ public class VehicleService : IVehicleService
         // NextServiceDue sort last because they get DateTime.MaxValue, and the rest sort soonest
         // due first.
         var due = _repo.GetAll()
-            .Where(v => v.Status != VehicleStatus.Retired && v.MaintenanceStatus is MaintenanceDueStatus.Due or MaintenanceDueStatus.Overdue)
+            .Where(v => v.Status != VehicleStatus.Retired && v.MaintenanceStatus is MaintenanceDueStatus.DueSoon or MaintenanceDueStatus.Overdue)
             .OrderBy(v => v.NextServiceDue ?? DateTime.MaxValue)
             .ToList();
         Resolve(due);

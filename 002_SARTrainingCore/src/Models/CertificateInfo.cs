@@ -1,0 +1,6 @@
+namespace SARTraining.Core.Models;
+
+/// <summary>What a course certificate shows.</summary>
+public class CertificateInfo
+{
+}
