@@ -8,7 +8,6 @@ using SARTraining.App.Views.Pages;
 using SARTraining.Core.Services;
 using SARTraining.Core.Services.Mock;
 using SARTraining.Data;
-using Wpf.Ui.Appearance;
 
 namespace SARTraining.App
 {

@@ -1,5 +1,6 @@
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
+using SARTraining.App.Services;
 using SARTraining.Core.Services;
 using SARTraining.Core.Services.Mock;
 using SARTraining.Data;
@@ -24,6 +25,20 @@ public sealed class TestWorkspace : IDisposable
 
     /// <summary>A path inside the workspace folder.</summary>
     public string PathFor(string fileName) => Path.Combine(Folder, fileName);
+
+    /// <summary>
+    /// The services plus the App's own (exporters and the rest that App.cs registers), with
+    /// <paramref name="nav"/> as the navigation service; view models come from <see cref="Vm{T}"/>.
+    /// </summary>
+    public ServiceProvider AppServices(NavRecorder nav, ILicenseService? license = null) => Services(license, s =>
+    {
+        s.AddSingleton<INavigationService>(nav);
+        s.AddSingleton<IReportExporter, ReportExporter>();
+        s.AddSingleton<IInstructorReportExporter, InstructorReportExporter>();
+        s.AddSingleton<IIncidentReportExporter, IncidentReportExporter>();
+        s.AddSingleton<IIcsFormExporter, IcsFormExporter>();
+        s.AddSingleton<IResourceRequestExporter, ResourceRequestExporter>();
+    });
 
     public ServiceProvider Services(ILicenseService? license = null, Action<IServiceCollection>? extra = null)
     {
@@ -109,6 +124,12 @@ public sealed class TestWorkspace : IDisposable
         SqliteConnection.ClearAllPools();
         try { Directory.Delete(Folder, recursive: true); } catch (IOException) { }
     }
+}
+
+public static class ServiceProviderExtensions
+{
+    /// <summary>A view model built the way the container builds a transient one.</summary>
+    public static T Vm<T>(this IServiceProvider sp) => ActivatorUtilities.CreateInstance<T>(sp);
 }
 
 /// <summary>

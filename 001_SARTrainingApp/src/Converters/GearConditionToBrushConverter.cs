@@ -17,7 +17,7 @@ public class GearConditionToBrushConverter : IValueConverter
     {
         var soft = parameter as string == "soft";
         var family = value is GearCondition c
-            ? c switch { GearCondition.New or GearCondition.Serviceable => "Success", GearCondition.NeedsAttention => "Warning", GearCondition.OutOfService => "Danger", _ => "Danger" }
+            ? c switch { GearCondition.New or GearCondition.Good => "Success", GearCondition.Fair => "Warning", GearCondition.Unserviceable => "Danger", _ => "Danger" }
             : "Danger";
         // Keys are looked up on every call rather than cached, so a theme swap that replaces the
         // dictionaries changes the result on the next rebind.

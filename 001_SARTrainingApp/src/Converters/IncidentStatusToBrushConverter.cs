@@ -7,14 +7,14 @@ using SARTraining.Core.Models;
 namespace SARTraining.App.Converters;
 
 /// <summary>Maps an <see cref="IncidentStatus"/> to a themed semantic brush.</summary>
-/// <remarks>Active → Danger (red), Resolved → Success (green), other → Info (blue). ConverterParameter "soft" selects the pill's <c>…SoftBrush</c> instead of the solid one.</remarks>
+/// <remarks>Active → Danger (red), Closed → Success (green), other → Info (blue). ConverterParameter "soft" selects the pill's <c>…SoftBrush</c> instead of the solid one.</remarks>
 public class IncidentStatusToBrushConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
         var soft = parameter as string == "soft";
         var family = value is IncidentStatus s
-            ? s switch { IncidentStatus.Active => "Danger", IncidentStatus.Resolved => "Success", _ => "Info" }
+            ? s switch { IncidentStatus.Active => "Danger", IncidentStatus.Closed => "Success", _ => "Info" }
             : "Info";
         // The resource key is the family plus "Brush" or "SoftBrush", e.g. "Danger" with "soft"
         // looks up "DangerSoftBrush".

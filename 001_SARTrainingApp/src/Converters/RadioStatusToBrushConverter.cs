@@ -6,14 +6,14 @@ using SARTraining.Core.Models;
 
 namespace SARTraining.App.Converters;
 
-/// <summary>Maps a <see cref="RadioStatus"/> to a themed semantic brush (Available → Success, InUse → Warning, Down → Danger, Charging → Info).</summary>
+/// <summary>Maps a <see cref="RadioStatus"/> to a themed semantic brush (InService → Success, InUse → Warning, InRepair → Danger, Charging → Info).</summary>
 public class RadioStatusToBrushConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
         var soft = parameter as string == "soft";
         var family = value is RadioStatus s
-            ? s switch { RadioStatus.Available => "Success", RadioStatus.InUse => "Warning", RadioStatus.Down => "Danger", RadioStatus.Charging => "Info", _ => "Info" }
+            ? s switch { RadioStatus.InService => "Success", RadioStatus.InUse => "Warning", RadioStatus.InRepair => "Danger", RadioStatus.Charging => "Info", _ => "Info" }
             : "Info";
         // A missing resource key falls back to Transparent when soft and to Gray when solid.
         if (Application.Current.TryFindResource(family + (soft ? "SoftBrush" : "Brush")) is Brush b) return b;

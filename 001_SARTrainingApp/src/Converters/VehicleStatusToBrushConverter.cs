@@ -6,14 +6,14 @@ using SARTraining.Core.Models;
 
 namespace SARTraining.App.Converters;
 
-/// <summary>Maps a <see cref="VehicleStatus"/> to a themed semantic brush (Available → Success, InUse → Warning).</summary>
+/// <summary>Maps a <see cref="VehicleStatus"/> to a themed semantic brush (InService → Success, InUse → Warning).</summary>
 public class VehicleStatusToBrushConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
         var soft = parameter as string == "soft";
         var family = value is VehicleStatus s
-            ? s switch { VehicleStatus.Available => "Success", VehicleStatus.InUse => "Warning", _ => "Info" }
+            ? s switch { VehicleStatus.InService => "Success", VehicleStatus.InUse => "Warning", _ => "Info" }
             : "Info";
         // The parameter must be exactly "soft"; any other value, including null, selects the solid
         // brush.

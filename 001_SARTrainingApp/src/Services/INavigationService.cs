@@ -69,7 +69,7 @@ public interface INavigationService
     /// </summary>
     void OpenMemberEditor(Guid? memberId);
     void OpenGear();
-    void OpenGearEditor(Guid? gearId);
+    void OpenGearEditor(Guid? gearId = null);
     void OpenTraining();
     void OpenTrainingSessionEditor(Guid? sessionId);
 
@@ -114,5 +114,5 @@ public interface INavigationService
     /// <summary>
     /// A null id opens the meeting editor without a pending meeting to load.
     /// </summary>
-    void OpenMeetingEditor(Guid? meetingId);
+    void OpenMeetingEditor(Guid? meetingId = null);
 }

@@ -71,7 +71,7 @@ public partial class AnimalEditorViewModel : ObservableObject
     public string Title => IsNew ? "New Unit" : string.IsNullOrWhiteSpace(Name) ? "Edit Unit" : Name;
 
     /// <summary>Designated handler (dog) or rider (horse).</summary>
-    public string HandlerLabel => Type == AnimalType.Horse ? "RIDER" : "HANDLER";
+    public string HandlerLabel => Type == AnimalType.Equine ? "RIDER" : "HANDLER";
 
     partial void OnNameChanged(string value) => OnPropertyChanged(nameof(Title));
 
@@ -139,7 +139,7 @@ public partial class AnimalEditorViewModel : ObservableObject
     [RelayCommand]
     private void AddCertification() => Certifications.Add(new AnimalCertification
     {
-        Name = "New certification", Subject = CertSubject.Other,
+        Name = "New certification", Subject = CertSubject.Animal,
     });
 
     [RelayCommand]

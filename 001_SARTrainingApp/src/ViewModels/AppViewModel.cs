@@ -94,26 +94,26 @@ public abstract partial class SectionViewModel : ObservableObject
     /// </summary>
     public string KindLabel => Kind switch
     {
-        SectionKind.Objectives => "OBJECTIVES",
-        SectionKind.Interactive => "INTERACTIVE",
-        SectionKind.QuizSection => "KNOWLEDGE CHECK",
-        SectionKind.Scenario => "SCENARIO",
-        SectionKind.Resources => "RESOURCES",
+        SectionKind.LearningObjectives => "OBJECTIVES",
+        SectionKind.InteractiveGraphic => "INTERACTIVE",
+        SectionKind.KnowledgeCheck => "KNOWLEDGE CHECK",
+        SectionKind.ScenarioExercise => "SCENARIO",
+        SectionKind.DownloadResources => "RESOURCES",
         _ => Kind.ToString().ToUpperInvariant(),
     };
 
     public string Glyph => Kind switch
     {
-        SectionKind.Hook => "📌",
-        SectionKind.Objectives => "🎯",
-        SectionKind.Media => "🎬",
-        SectionKind.Info => "📖",
-        SectionKind.Interactive => "🖱",
-        SectionKind.QuizSection => "❓",
-        SectionKind.Scenario => "🧭",
-        SectionKind.Steps => "📋",
+        SectionKind.Introduction => "📌",
+        SectionKind.LearningObjectives => "🎯",
+        SectionKind.Video => "🎬",
+        SectionKind.Reading => "📖",
+        SectionKind.InteractiveGraphic => "🖱",
+        SectionKind.KnowledgeCheck => "❓",
+        SectionKind.ScenarioExercise => "🧭",
+        SectionKind.Summary => "📋",
         SectionKind.Quiz => "📝",
-        SectionKind.Resources => "📥",
+        SectionKind.DownloadResources => "📥",
         _ => "📄",
     };
 
@@ -131,10 +131,10 @@ public abstract partial class SectionViewModel : ObservableObject
     /// </summary>
     public static SectionViewModel Create(LessonSection model) => model.Kind switch
     {
-        SectionKind.Media => new MediaSectionViewModel(model),
-        SectionKind.QuizSection or SectionKind.Quiz => new QuizSectionViewModel(model),
-        SectionKind.Resources => new ResourcesSectionViewModel(model),
-        SectionKind.Interactive or SectionKind.Scenario => new InfoSectionViewModel(model),
+        SectionKind.Video => new MediaSectionViewModel(model),
+        SectionKind.KnowledgeCheck or SectionKind.Quiz => new QuizSectionViewModel(model),
+        SectionKind.DownloadResources => new ResourcesSectionViewModel(model),
+        SectionKind.InteractiveGraphic or SectionKind.ScenarioExercise => new InfoSectionViewModel(model),
         _ => new TextSectionViewModel(model),
     };
 }

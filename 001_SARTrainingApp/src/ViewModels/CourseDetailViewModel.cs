@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using SARTraining.App.Services;
-using SARTraining.Core.Enums;
 using SARTraining.Core.Models;
 using SARTraining.Core.Services;
 using System.Collections.ObjectModel;

@@ -79,11 +79,11 @@ public partial class DashboardViewModel : ObservableObject
         UnavailableCount = roster.Count(m => m.Availability == AvailabilityStatus.Unavailable);
 
         var quals = roster.SelectMany(m => m.Qualifications.Select(q => (Member: m, Qual: q))).ToList();
-        ExpiringQualCount = quals.Count(x => x.Qual.Status == CertificationStatus.DueSoon);
+        ExpiringQualCount = quals.Count(x => x.Qual.Status == CertificationStatus.ExpiringSoon);
         ExpiredQualCount = quals.Count(x => x.Qual.Status == CertificationStatus.Expired);
 
         var alerts = quals
-            .Where(x => x.Qual.Status is CertificationStatus.DueSoon or CertificationStatus.Expired)
+            .Where(x => x.Qual.Status is CertificationStatus.ExpiringSoon or CertificationStatus.Expired)
             .OrderBy(x => x.Qual.ExpiresOn ?? DateTime.MaxValue)
             .Take(6)
             .Select(x => new ReadinessAlert

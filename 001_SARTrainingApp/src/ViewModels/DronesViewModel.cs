@@ -61,7 +61,7 @@ public partial class DronesViewModel : ObservableObject
 
         // Totals always cover the whole fleet, not the filtered view.
         TotalCount = _all.Count;
-        InServiceCount = _all.Count(d => d.Status == DroneStatus.OperationalReady);
+        InServiceCount = _all.Count(d => d.Status == DroneStatus.InService);
         AttentionCount = _all.Count(d => d.NeedsAttention);
         // One optional decimal, in the current culture: 12.34 shows as "12.3" and 12.0 as "12".
         TotalFlightHours = _all.Sum(d => d.TotalFlightHours).ToString("0.#");

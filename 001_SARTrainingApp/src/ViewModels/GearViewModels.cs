@@ -70,10 +70,10 @@ public partial class GearViewModel : ObservableObject
             item.PhotoThumbnail = thumbs.TryGetValue(item.Id, out var t) ? t : null;
         }
         TotalCount = _all.Count;
-        InServiceCount = _all.Count(i => i.Status == GearStatus.InService);
+        InServiceCount = _all.Count(i => i.Status == GearStatus.Available);
         AssignedCount = _all.Count(i => i.Status == GearStatus.Assigned);
-        // Due and Overdue both count, so one item can also be counted as in service or assigned.
-        MaintenanceDueCount = _all.Count(i => i.MaintenanceStatus is MaintenanceDueStatus.Due or MaintenanceDueStatus.Overdue);
+        // DueSoon and Overdue both count, so one item can also be counted as in service or assigned.
+        MaintenanceDueCount = _all.Count(i => i.MaintenanceStatus is MaintenanceDueStatus.DueSoon or MaintenanceDueStatus.Overdue);
         ApplyFilter();
     }
 

@@ -87,7 +87,7 @@ public partial class IncidentsViewModel : ObservableObject
         ActiveCount = _all.Count(i => i.Status == IncidentStatus.Active);
         // Archived callouts are excluded from the yearly count, but their hours still count toward
         // ResponderHoursThisYear below.
-        IncidentsThisYear = _all.Count(i => i.StartTime.Year == year && i.Status != IncidentStatus.Archived);
+        IncidentsThisYear = _all.Count(i => i.StartTime.Year == year && !i.IsArchived);
         ResponderHoursThisYear = _all.Where(i => i.StartTime.Year == year).Sum(i => i.TotalResponderHours);
 
         ApplyFilter();

@@ -13,13 +13,13 @@ public class MedicalRosterRow
     /// <summary>True when a medical record exists.</summary>
     public bool HasRecord { get; init; }
     /// <summary>
-    /// Until set at creation, a row shows a dash for blood type and NotRequired with "None" for
+    /// Until set at creation, a row shows a dash for blood type and NotEarned with "None" for
     /// both the physical and the fit test.
     /// </summary>
     public string BloodTypeLabel { get; init; } = "—";
-    public CertificationStatus PhysicalStatus { get; init; } = CertificationStatus.NotRequired;
+    public CertificationStatus PhysicalStatus { get; init; } = CertificationStatus.NotEarned;
     public string PhysicalLabel { get; init; } = "None";
-    public CertificationStatus FitTestStatus { get; init; } = CertificationStatus.NotRequired;
+    public CertificationStatus FitTestStatus { get; init; } = CertificationStatus.NotEarned;
     public string FitTestLabel { get; init; } = "None";
     /// <summary>True when the record is flagged.</summary>
     public bool HasFlags { get; init; }

@@ -79,7 +79,7 @@ public partial class MedicalViewModel : ObservableObject
 
         var role = accounts.CurrentAccount?.Role;
         CanAccess = role is { } r && PhiRoles.Contains(r);
-        IsAdmin = role == UserRole.Admin;
+        IsAdmin = role == UserRole.Administrator;
 
         RefreshState();
     }
@@ -89,7 +89,7 @@ public partial class MedicalViewModel : ObservableObject
     // that's one password anyone handling member files tends to share. The
     // per-record encryption stays on top of this gate.
     private static readonly UserRole[] PhiRoles =
-        { UserRole.Admin, UserRole.TacComms };
+        { UserRole.Administrator, UserRole.Coordinator };
 
     private void RaiseVisibility()
     {
@@ -233,7 +233,7 @@ public partial class MedicalViewModel : ObservableObject
         var records = _medical.GetRecords().ToDictionary(r => r.MemberId);
 
         // Every member gets a row, with or without a record; members without one show "—" and
-        // NotTracked statuses.
+        // NotEarned statuses.
         _all = _members.GetMembers().Select(m =>
         {
             records.TryGetValue(m.Id, out var rec);
@@ -255,9 +255,9 @@ public partial class MedicalViewModel : ObservableObject
                 Initials = m.Initials,
                 HasRecord = rec != null && rec.HasContent,
                 BloodTypeLabel = rec?.BloodTypeLabel ?? "—",
-                PhysicalStatus = physical?.Status ?? CertificationStatus.NotTracked,
+                PhysicalStatus = physical?.Status ?? CertificationStatus.NotEarned,
                 PhysicalLabel = StatusLabel(physical),
-                FitTestStatus = fit?.Status ?? CertificationStatus.NotTracked,
+                FitTestStatus = fit?.Status ?? CertificationStatus.NotEarned,
                 FitTestLabel = StatusLabel(fit),
                 HasFlags = rec?.HasFlags ?? false,
                 FlagsSummary = flagText
@@ -277,13 +277,13 @@ public partial class MedicalViewModel : ObservableObject
     }
 
     /// <summary>
-    /// Any status other than the three listed, such as NotTracked, shows as "None", the same as
+    /// Any status other than the three listed, such as NotEarned, shows as "None", the same as
     /// having no exam.
     /// </summary>
     private static string StatusLabel(MedicalExam? exam) => exam == null ? "None" : exam.Status switch
     {
-        CertificationStatus.Current => "Current",
-        CertificationStatus.DueSoon => "Due soon",
+        CertificationStatus.Active => "Current",
+        CertificationStatus.ExpiringSoon => "Due soon",
         CertificationStatus.Expired => "Expired",
         _ => "None"
     };

@@ -94,11 +94,11 @@ public partial class MembersViewModel : ObservableObject
             m.PhotoThumbnail = thumbs.TryGetValue(m.Id, out var t) ? t : null;
 
         TotalCount = _all.Count;
-        // Counts only members who are both deployable (Ready or Limited) and on an active footing
-        // (Active or Observational).
+        // Counts only members who are both deployable (Available or OnCall) and on an active footing
+        // (Active or Probationary).
         AvailableCount = _all.Count(m =>
-            (m.Availability == AvailabilityStatus.Ready || m.Availability == AvailabilityStatus.Limited) &&
-            (m.Status == MemberStatus.Active || m.Status == MemberStatus.Observational));
+            (m.Availability == AvailabilityStatus.Available || m.Availability == AvailabilityStatus.OnCall) &&
+            (m.Status == MemberStatus.Active || m.Status == MemberStatus.Probationary));
         // Bulk per-record qualification health — not O(n^2) individual reads.
         ExpiringQualCount = _all.Sum(m => m.ExpiringQualCount);
         ExpiredQualCount = _all.Sum(m => m.ExpiredQualCount);

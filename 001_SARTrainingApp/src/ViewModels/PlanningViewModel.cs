@@ -274,7 +274,7 @@ public partial class PlanningViewModel : ObservableObject
         _planning.SavePlan(BuildPlan());
         string? path = AskPath("ICS_Packet_" + FileTag() + ".pdf");
         if (path is null) return;
-        _icsExporter.ExportPacket(_incidentId, path);
+        _icsExporter.ExportPacket(_icsForms.AvailableForms(_incidentId), _incidentId, path);
         OpenFile(path);
     }
 

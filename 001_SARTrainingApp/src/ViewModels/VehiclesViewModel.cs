@@ -57,7 +57,7 @@ public partial class VehiclesViewModel : ObservableObject
         TotalCount = _all.Count;
         InServiceCount = _all.Count(v => v.Status == VehicleStatus.InService);
         // Both Due and Overdue count as due, so overdue vehicles are included in this figure.
-        MaintenanceDueCount = _all.Count(v => v.MaintenanceStatus is MaintenanceDueStatus.Due or MaintenanceDueStatus.Overdue);
+        MaintenanceDueCount = _all.Count(v => v.MaintenanceStatus is MaintenanceDueStatus.DueSoon or MaintenanceDueStatus.Overdue);
         ApplyFilter();
     }
 

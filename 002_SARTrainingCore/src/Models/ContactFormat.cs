@@ -40,6 +40,22 @@ public static class ContactFormat
             : string.Empty;
     }
 
+    /// <summary>The stored form of a phone entry: a valid number as <c>(555) 123-4567</c>; anything else
+    /// only trimmed, so the validator still sees (and reports) what was typed.</summary>
+    public static string NormalizePhone(string? value)
+    {
+        var t = value?.Trim() ?? string.Empty;
+        return IsValidPhone(t) && FormatPhone(t) is { Length: > 0 } formatted ? formatted : t;
+    }
+
+    /// <summary>Two-letter postal codes of the US states and DC, for address pickers.</summary>
+    public static IReadOnlyList<string> UsStates { get; } =
+    [
+        "AL", "AK", "AZ", "AR", "CA", "CO", "CT", "DE", "DC", "FL", "GA", "HI", "ID", "IL", "IN", "IA", "KS",
+        "KY", "LA", "ME", "MD", "MA", "MI", "MN", "MS", "MO", "MT", "NE", "NV", "NH", "NJ", "NM", "NY", "NC",
+        "ND", "OH", "OK", "OR", "PA", "RI", "SC", "SD", "TN", "TX", "UT", "VT", "VA", "WA", "WV", "WI", "WY"
+    ];
+
     /// <summary>5-digit US ZIP, optionally <c>-</c> plus a 4-digit ZIP+4.</summary>
     public static bool IsValidPostalCode(string? value) =>
         string.IsNullOrWhiteSpace(value) || System.Text.RegularExpressions.Regex.IsMatch(value.Trim(), @"^\d{5}(-\d{4})?$");

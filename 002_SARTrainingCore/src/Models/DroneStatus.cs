@@ -8,5 +8,6 @@ public enum DroneStatus
     InService,
     Maintenance,
     Grounded,
-    Retired
+    Retired,
+    InFlight
 }

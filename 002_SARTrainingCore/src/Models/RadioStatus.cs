@@ -12,5 +12,7 @@ public enum RadioStatus
     /// </summary>
     InRepair,
     Spare,
-    Retired
+    Retired,
+    InUse,
+    Charging
 }

@@ -7,5 +7,6 @@ public enum VehicleStatus
     /// </summary>
     InService,
     OutOfService,
-    Retired
+    Retired,
+    InUse
 }
