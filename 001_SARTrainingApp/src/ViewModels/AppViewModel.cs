@@ -39,7 +39,7 @@ public partial class SearchViewModel : ObservableObject
         // Deep links jump straight to a record.
         if (DeepLink.TryParse(value, out var type, out var id))
         {
-            NavigateTo(type, id);
+            NavigateTo(_nav, type, id);
             return;
         }
 
@@ -56,22 +56,26 @@ public partial class SearchViewModel : ObservableObject
     [RelayCommand]
     private void OpenResult(SearchResult? result)
     {
-        if (result is not null) NavigateTo(result.Type, result.Id);
+        if (result is not null) NavigateTo(_nav, result.Type, result.Id);
     }
 
-    private void NavigateTo(string type, System.Guid id)
+    /// <summary>
+    /// Opens the editor for a record named by its lower-case kind; the calendar opens its events
+    /// through this too.
+    /// </summary>
+    internal static void NavigateTo(INavigationService nav, string type, System.Guid id)
     {
         // Matching ignores case; any type not listed here is silently ignored.
         switch (type.ToLowerInvariant())
         {
-            case "member": _nav.OpenMemberEditor(id); break;
-            case "gear": _nav.OpenGearEditor(id); break;
-            case "incident": _nav.OpenIncidentEditor(id); break;
-            case "animal": _nav.OpenAnimalEditor(id); break;
-            case "training": _nav.OpenTrainingSessionEditor(id); break;
-            case "vehicle": _nav.OpenVehicleEditor(id); break;
-            case "radio": _nav.OpenRadioEditor(id); break;
-            case "drone": _nav.OpenDroneEditor(id); break;
+            case "member": nav.OpenMemberEditor(id); break;
+            case "gear": nav.OpenGearEditor(id); break;
+            case "incident": nav.OpenIncidentEditor(id); break;
+            case "animal": nav.OpenAnimalEditor(id); break;
+            case "training": nav.OpenTrainingSessionEditor(id); break;
+            case "vehicle": nav.OpenVehicleEditor(id); break;
+            case "radio": nav.OpenRadioEditor(id); break;
+            case "drone": nav.OpenDroneEditor(id); break;
         }
     }
 }
