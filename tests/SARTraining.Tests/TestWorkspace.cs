@@ -38,6 +38,7 @@ public sealed class TestWorkspace : IDisposable
         s.AddSingleton<IIncidentReportExporter, IncidentReportExporter>();
         s.AddSingleton<IIcsFormExporter, IcsFormExporter>();
         s.AddSingleton<IResourceRequestExporter, ResourceRequestExporter>();
+        s.AddSingleton<LanSyncServer>();
     });
 
     public ServiceProvider Services(ILicenseService? license = null, Action<IServiceCollection>? extra = null)
