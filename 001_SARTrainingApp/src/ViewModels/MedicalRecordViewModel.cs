@@ -115,7 +115,7 @@ public partial class MedicalEditorViewModel : ObservableValidator
         // saving.
         if (HasErrors)
         {
-            System.Windows.MessageBox.Show("Please fix the highlighted fields before saving.", "Check the form", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+            ShowFixFieldsWarning();
             return;
         }
 
@@ -141,6 +141,13 @@ public partial class MedicalEditorViewModel : ObservableValidator
         // Leaves the editor only after the save call returns.
         _nav.OpenMedical();
     }
+
+    /// <summary>
+    /// Shown from its own method so that Save touches no WPF type and runs where WPF is absent
+    /// (tests) whenever the form is valid.
+    /// </summary>
+    private static void ShowFixFieldsWarning() =>
+        System.Windows.MessageBox.Show("Please fix the highlighted fields before saving.", "Check the form", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
 
     [RelayCommand]
     private void Cancel() => _nav.OpenMedical();

@@ -190,8 +190,7 @@ public partial class MemberEditorViewModel : ObservableValidator
         ValidateAllProperties();
         if (HasErrors)
         {
-            System.Windows.MessageBox.Show("Please fix the highlighted fields before saving.",
-                "Check the form", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+            ShowMessage("Please fix the highlighted fields before saving.", "Check the form", warning: true);
             return;
         }
         // Id, AccountId and IsArchived aren't editable here. They are carried over from the loaded
@@ -227,12 +226,19 @@ public partial class MemberEditorViewModel : ObservableValidator
         {
             // The message is reported as a roster limit and the editor stays open with its edits.
             // Only a successful save returns to the member list.
-            System.Windows.MessageBox.Show(ex.Message, "Roster limit reached",
-                System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+            ShowMessage(ex.Message, "Roster limit reached", warning: false);
             return;
         }
         _nav.OpenMembers();
     }
+
+    /// <summary>
+    /// Shown from its own method so that Save touches no WPF type and runs where WPF is absent
+    /// (tests) whenever it has nothing to report.
+    /// </summary>
+    private static void ShowMessage(string text, string caption, bool warning) =>
+        System.Windows.MessageBox.Show(text, caption, System.Windows.MessageBoxButton.OK,
+            warning ? System.Windows.MessageBoxImage.Warning : System.Windows.MessageBoxImage.Information);
 
     [RelayCommand]
     private void Cancel() => _nav.OpenMembers();
