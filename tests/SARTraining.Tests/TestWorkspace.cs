@@ -26,6 +26,10 @@ public sealed class TestWorkspace : IDisposable
     /// <summary>A path inside the workspace folder.</summary>
     public string PathFor(string fileName) => Path.Combine(Folder, fileName);
 
+    /// <summary>The real licence service over the workspace's licence, trial and token files.</summary>
+    public LicenseService License() =>
+        new(PathFor("license.key"), PathFor("trial.dat"), new ActivationClient(PathFor("activation.token")));
+
     /// <summary>
     /// The services plus the App's own (exporters and the rest that App.cs registers), with
     /// <paramref name="nav"/> as the navigation service; view models come from <see cref="Vm{T}"/>.
@@ -74,7 +78,7 @@ public sealed class TestWorkspace : IDisposable
         s.AddSingleton<IReportTemplateRepository>(new SqliteReportTemplateRepository(db));
         s.AddSingleton<IFinanceRepository>(new SqliteFinanceRepository(db));
         s.AddSingleton<IPhotoRepository>(new SqlitePhotoRepository(db));
-        s.AddSingleton(license ?? new FakeLicense());
+        s.AddSingleton(license ?? License());
 
         s.AddSingleton<IAccountService, AccountService>();
         s.AddSingleton<MockDataStore>();
@@ -133,8 +137,8 @@ public static class ServiceProviderExtensions
 }
 
 /// <summary>
-/// Stands in for the licence until a test needs the real LicenseService: an unlicensed install
-/// (unlimited roster, one seat) whose <see cref="Current"/> a test may replace.
+/// Stands in for the licence where a test needs a state only a vendor-signed key gives: a
+/// <see cref="Current"/> the test may replace (e.g. a roster cap).
 /// </summary>
 public sealed class FakeLicense : ILicenseService
 {
