@@ -77,6 +77,41 @@ public class OverviewPeopleTests : IDisposable
     }
 
     [Fact]
+    public void Member_added_in_the_editor_is_in_the_roster_and_the_filter_narrows_it()
+    {
+        using var sp = _ws.AppServices(_nav);
+        var editor = sp.Vm<MemberEditorViewModel>();
+        Assert.True(editor.IsNew);
+        editor.FirstName = " Zebulon ";
+        editor.LastName = "Harte";
+        editor.Positions = "K9 handler";
+        editor.Status = MemberStatus.Probationary;
+        editor.SaveCommand.Execute(null);
+        Assert.Equal("OpenMembers", _nav.Last);
+
+        var roster = sp.Vm<MembersViewModel>();
+        var added = Assert.Single(roster.Members, m => m.FullName == "Zebulon Harte");
+        Assert.True(roster.Members.Count > 1);
+        roster.SearchText = "k9 HAND";
+        Assert.Same(added, Assert.Single(roster.Members));
+        roster.SearchText = "";
+        roster.SelectedStatus = nameof(MemberStatus.Probationary);
+        Assert.All(roster.Members, m => Assert.Equal(MemberStatus.Probationary, m.Status));
+        Assert.Contains(added, roster.Members);
+        roster.SelectedStatus = roster.StatusFilters[0];
+
+        roster.EditMemberCommand.Execute(added);
+        var reopened = sp.Vm<MemberEditorViewModel>();
+        Assert.False(reopened.IsNew);
+        Assert.Equal("Zebulon Harte", reopened.Title);
+
+        int total = roster.TotalCount;
+        roster.ArchiveMemberCommand.Execute(added);
+        Assert.Equal(total - 1, roster.TotalCount);
+        Assert.DoesNotContain(roster.Members, m => m.Id == added.Id);
+    }
+
+    [Fact]
     public void Team_credential_added_with_an_expiry_shows_its_expiry_state()
     {
         using var sp = _ws.AppServices(_nav);
