@@ -124,7 +124,7 @@ public partial class ResourceManagementViewModel : ObservableObject
     {
         // The new row lives only in the collection until Save writes it through the service; only
         // TypedCount is updated here, so AvailableCount follows on the next refresh.
-        Resources.Add(new ResourceRow { Name = "New resource", Category = NimsCategory.Personnel, Kind = NimsResourceKind.Personnel, Type = NimsType.TypeIV });
+        Resources.Add(new ResourceRow { Name = "New resource", Category = NimsCategory.SearchAndRescue, Kind = NimsResourceKind.Personnel, Type = NimsType.Type4 });
         TypedCount = Resources.Count;
     }
 
@@ -144,7 +144,7 @@ public partial class ResourceManagementViewModel : ObservableObject
     {
         // Inserted at the top so the new request is visible; the number is taken from the service
         // now, before the row is saved.
-        Requests.Insert(0, new RequestRow { Number = _resources.NextRequestNumber(), Item = "New request", Kind = NimsResourceKind.Personnel, Type = NimsType.TypeIV, Priority = RequestPriority.Routine, Status = RequestStatus.Open });
+        Requests.Insert(0, new RequestRow { Number = _resources.NextRequestNumber(), Item = "New request", Kind = NimsResourceKind.Personnel, Type = NimsType.Type4, Priority = RequestPriority.Routine, Status = RequestStatus.Requested });
     }
 
     [RelayCommand]
