@@ -43,7 +43,7 @@ public partial class DutyRow : ObservableObject
         _notes = shift.Notes;
         // A member id not found in the given members shows as no member, and ToShift then writes a
         // null MemberId.
-        _member = shift.MemberId is Guid id ? members.FirstOrDefault(m => m.Id == id) : null;
+        _member = shift.MemberId is Guid id ? members.FirstOrDefault(m => m?.Id == id) : null;
     }
 
     /// <summary>

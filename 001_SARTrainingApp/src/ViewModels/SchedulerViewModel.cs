@@ -210,7 +210,7 @@ public partial class AvailabilityRow : ObservableObject
         _startDate = entry.StartDate;
         _endDate = entry.EndDate;
         _kind = entry.Kind;
-        _note = entry.Note;
+        _note = entry.Note ?? string.Empty;
         // Ids are matched together with the owner type, because ids of different owner types are
         // kept in separate lists; no match leaves Owner null.
         _owner = owners.FirstOrDefault(o => o.Id == entry.OwnerId && o.OwnerType == entry.OwnerType);
