@@ -38,6 +38,10 @@ public sealed class TestWorkspace : IDisposable
         s.AddSingleton<IIncidentReportExporter, IncidentReportExporter>();
         s.AddSingleton<IIcsFormExporter, IcsFormExporter>();
         s.AddSingleton<IResourceRequestExporter, ResourceRequestExporter>();
+        s.AddSingleton<ITrainingReportExporter, TrainingReportExporter>();
+        s.AddSingleton<IVolunteerHoursExporter, VolunteerHoursExporter>();
+        s.AddSingleton<IBadgeService, BadgeService>();
+        s.AddSingleton<ICertificateService, CertificateService>();
     });
 
     public ServiceProvider Services(ILicenseService? license = null, Action<IServiceCollection>? extra = null)
