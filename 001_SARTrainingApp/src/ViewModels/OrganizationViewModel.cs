@@ -28,9 +28,9 @@ public partial class OrganizationViewModel : ObservableValidator
     [ObservableProperty] private DateTime? _incorporationDate;
     [ObservableProperty] private string _mailingAddress = string.Empty;
     [ObservableProperty] private string _physicalAddress = string.Empty;
-    [ObservableProperty, PhoneNumber, NotifyDataErrorInfo] private string _phone = string.Empty;
-    [ObservableProperty, EmailAddress(ErrorMessage = "Enter a valid email address, e.g. name@example.com."), NotifyDataErrorInfo] private string _email = string.Empty;
-    [ObservableProperty, WebUrl, NotifyDataErrorInfo] private string _website = string.Empty;
+    [ObservableProperty][PhoneNumber, NotifyDataErrorInfo] private string _phone = string.Empty;
+    [ObservableProperty][EmailAddress(ErrorMessage = "Enter a valid email address, e.g. name@example.com."), NotifyDataErrorInfo] private string _email = string.Empty;
+    [ObservableProperty][WebUrl, NotifyDataErrorInfo] private string _website = string.Empty;
     [ObservableProperty] private string _presidentName = string.Empty;
     [ObservableProperty] private string _treasurerName = string.Empty;
     [ObservableProperty] private string _authorityHavingJurisdiction = string.Empty;
@@ -63,8 +63,7 @@ public partial class OrganizationViewModel : ObservableValidator
         ValidateAllProperties();
         if (HasErrors)
         {
-            System.Windows.MessageBox.Show("Please fix the highlighted fields before saving.",
-                "Check the form", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+            WarnToFixFields();
             return;
         }
 
@@ -84,6 +83,13 @@ public partial class OrganizationViewModel : ObservableValidator
         // leaves it true.
         Saved = true;
     }
+
+    /// <summary>
+    /// Kept out of Save, so Save compiles without loading WPF (the view-model tests run without it).
+    /// </summary>
+    private static void WarnToFixFields() =>
+        System.Windows.MessageBox.Show("Please fix the highlighted fields before saving.",
+            "Check the form", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
 
     /// <summary>
     /// Any edit after a save marks the form as unsaved again.

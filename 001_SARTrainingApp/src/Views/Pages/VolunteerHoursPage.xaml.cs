@@ -1,0 +1,16 @@
+using System.Windows.Controls;
+using SARTraining.App.ViewModels;
+
+namespace SARTraining.App.Views.Pages;
+
+public partial class VolunteerHoursPage : Page
+{
+    /// <summary>
+    /// The supplied view model becomes the binding source for this page's XAML.
+    /// </summary>
+    public VolunteerHoursPage(VolunteerHoursViewModel viewModel)
+    {
+        InitializeComponent();
+        DataContext = viewModel;
+    }
+}
