@@ -42,6 +42,10 @@ public sealed class TestWorkspace : IDisposable
         s.AddSingleton<IIncidentReportExporter, IncidentReportExporter>();
         s.AddSingleton<IIcsFormExporter, IcsFormExporter>();
         s.AddSingleton<IResourceRequestExporter, ResourceRequestExporter>();
+        s.AddSingleton<ITrainingReportExporter, TrainingReportExporter>();
+        s.AddSingleton<IVolunteerHoursExporter, VolunteerHoursExporter>();
+        s.AddSingleton<IBadgeService, BadgeService>();
+        s.AddSingleton<ICertificateService, CertificateService>();
         s.AddSingleton<LanSyncServer>();
     });
 
