@@ -84,10 +84,49 @@ public class OperationsTests : IDisposable
     }
 
     [Fact]
+    public void Training_session_saved_with_two_attendees_appears_on_the_calendar_with_its_hours_and_its_report_exports()
+    {
+        using var sp = _ws.AppServices(_nav);
+        var roster = sp.GetRequiredService<IMemberService>().GetMembers();
+        var calendar = sp.Vm<TrainingViewModel>();
+        var hoursBefore = calendar.HoursThisYear;
+
+        calendar.AddSessionCommand.Execute(null);
+        Assert.Equal("OpenTrainingSessionEditor", _nav.Last);
+        var editor = sp.Vm<TrainingSessionEditorViewModel>();
+        editor.SessionTitle = "Night navigation";
+        editor.Date = DateTime.Today;
+        editor.SelectedCode = editor.Codes.Single(c => c.Code == "NAV-100");
+        editor.DefaultHours = 3;
+        editor.MemberToAdd = roster[0];
+        editor.AddAttendeeCommand.Execute(null);
+        editor.MemberToAdd = roster[1];
+        editor.AddAttendeeCommand.Execute(null);
+        editor.Attendees[1].Hours = 2;
+        editor.SaveCommand.Execute(null);
+        Assert.Equal("OpenTraining", _nav.Last);
+
+        calendar = sp.Vm<TrainingViewModel>();
+        var session = calendar.Completed.Single(x => x.Title == "Night navigation");
+        Assert.Equal(("Navigation", 2, 5.0), (session.Category, session.AttendeeCount, session.TotalAttendeeHours));
+        Assert.Equal(hoursBefore + 5, calendar.HoursThisYear, 3);
+        calendar.EditSessionCommand.Execute(session);
+        Assert.Equal(2, sp.Vm<TrainingSessionEditorViewModel>().Attendees.Count);
+
+        // ExportCsv builds the report over the page's date range, asks for a path, then exports.
+        var path = _ws.PathFor("training.csv");
+        var report = sp.GetRequiredService<ITrainingService>().BuildReport(calendar.FromDate!.Value, calendar.ToDate!.Value);
+        sp.GetRequiredService<ITrainingReportExporter>().ExportCsv(report, path);
+        Assert.Contains("NAV-100,1,5", File.ReadAllLines(path));
+    }
+
+    [Fact]
     public void Code_added_and_retired_leaves_the_active_list()
     {
         using var sp = _ws.AppServices(_nav);
         var vm = sp.Vm<TrainingCodesViewModel>();
+        sp.Vm<TrainingViewModel>().ManageCodesCommand.Execute(null);
+        Assert.Equal("OpenTrainingCodes", _nav.Last);
 
         vm.AddCodeCommand.Execute(null);
         vm.Code = " K9-300 ";
