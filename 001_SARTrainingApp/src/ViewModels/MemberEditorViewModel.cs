@@ -68,8 +68,9 @@ public partial class MemberEditorViewModel : ObservableValidator
     [ObservableProperty, NotifyDataErrorInfo, PhoneNumber]
     private string _phone = string.Empty;
 
-    // Optional, but if something is entered it must look like an email address.
-    [ObservableProperty, NotifyDataErrorInfo, EmailAddress(ErrorMessage = "Enter a valid email address, e.g. name@example.com.")]
+    // Optional, but if something is entered it must look like an email address: one @, neither
+    // first nor last, as EmailAddress checks, which however also refuses a blank.
+    [ObservableProperty, NotifyDataErrorInfo, RegularExpression("^[^@]+@[^@]+$", ErrorMessage = "Enter a valid email address, e.g. name@example.com.")]
     private string _email = string.Empty;
 
     [ObservableProperty] private string _address = string.Empty;

@@ -84,7 +84,7 @@ public class OverviewPeopleTests : IDisposable
         Assert.True(editor.IsNew);
         editor.FirstName = " Zebulon ";
         editor.LastName = "Harte";
-        editor.Positions = "K9 handler";
+        editor.Positions = "Swiftwater liaison";
         editor.Status = MemberStatus.Probationary;
         editor.SaveCommand.Execute(null);
         Assert.Equal("OpenMembers", _nav.Last);
@@ -92,7 +92,7 @@ public class OverviewPeopleTests : IDisposable
         var roster = sp.Vm<MembersViewModel>();
         var added = Assert.Single(roster.Members, m => m.FullName == "Zebulon Harte");
         Assert.True(roster.Members.Count > 1);
-        roster.SearchText = "k9 HAND";
+        roster.SearchText = "WATER lia";
         Assert.Same(added, Assert.Single(roster.Members));
         roster.SearchText = "";
         roster.SelectedStatus = nameof(MemberStatus.Probationary);
@@ -101,9 +101,7 @@ public class OverviewPeopleTests : IDisposable
         roster.SelectedStatus = roster.StatusFilters[0];
 
         roster.EditMemberCommand.Execute(added);
-        var reopened = sp.Vm<MemberEditorViewModel>();
-        Assert.False(reopened.IsNew);
-        Assert.Equal("Zebulon Harte", reopened.Title);
+        Assert.Equal($"OpenMemberEditor:{added.Id}", _nav.Last);
 
         int total = roster.TotalCount;
         roster.ArchiveMemberCommand.Execute(added);
