@@ -22,6 +22,34 @@ public class OverviewPeopleTests : IDisposable
     }
 
     [Fact]
+    public void Dashboard_counts_reflect_an_added_member_and_an_overdue_gear_item()
+    {
+        using var sp = _ws.AppServices(_nav);
+        var before = sp.Vm<DashboardViewModel>();
+        var members = sp.GetRequiredService<IMemberService>();
+        var m = members.CreateNew();
+        m.FirstName = "Zebulon";
+        m.LastName = "Harte";
+        m.Status = MemberStatus.Probationary;
+        m.Availability = AvailabilityStatus.OnCall;
+        members.Save(m);
+        var gear = sp.GetRequiredService<IGearService>();
+        var item = gear.CreateNew();
+        item.Name = "Overdue litter";
+        item.ServiceIntervalDays = 30;
+        item.LastServicedOn = DateTime.Today.AddDays(-40);
+        gear.Save(item);
+
+        var vm = sp.Vm<DashboardViewModel>();
+        Assert.Equal(before.ActiveMemberCount + 1, vm.ActiveMemberCount);
+        Assert.Equal(before.AvailableNowCount + 1, vm.AvailableNowCount);
+        Assert.Equal(before.OnCallCount + 1, vm.OnCallCount);
+        Assert.Equal(before.GearDueCount + 1, vm.GearDueCount);
+        var overdue = gear.MaintenanceDue().Count(i => i.MaintenanceStatus == MaintenanceDueStatus.Overdue);
+        Assert.StartsWith($"{overdue} overdue", vm.GearDueSummary);
+    }
+
+    [Fact]
     public void Calendar_shows_a_training_session_on_its_day_and_moves_to_the_next_month()
     {
         using var sp = _ws.AppServices(_nav);
