@@ -60,6 +60,15 @@ public static class ContactFormat
     public static bool IsValidPostalCode(string? value) =>
         string.IsNullOrWhiteSpace(value) || System.Text.RegularExpressions.Regex.IsMatch(value.Trim(), @"^\d{5}(-\d{4})?$");
 
+    /// <summary>Blank, or one <c>@</c> that is neither first nor last (the rule EmailAddressAttribute
+    /// applies, which however refuses a blank).</summary>
+    public static bool IsValidEmail(string? value)
+    {
+        if (string.IsNullOrWhiteSpace(value)) return true;
+        var at = value.IndexOf('@');
+        return at > 0 && at < value.Length - 1 && at == value.LastIndexOf('@');
+    }
+
     /// <summary>A bare domain OR a full URL, no scheme required — VALIDATION only.</summary>
     public static bool IsValidWebsite(string? value) =>
         string.IsNullOrWhiteSpace(value) || System.Text.RegularExpressions.Regex.IsMatch(value.Trim(), @"^(https?://)?[A-Za-z0-9]([A-Za-z0-9-]*[A-Za-z0-9])?(\.[A-Za-z0-9]([A-Za-z0-9-]*[A-Za-z0-9])?)+(/.*)?$");
@@ -87,6 +96,15 @@ public sealed class PostalCodeAttribute : ValidationAttribute
     /// </summary>
     public override bool IsValid(object? value) =>
         value is not string s || ContactFormat.IsValidPostalCode(s);
+}
+
+/// <summary>Data Annotation for an optional e-mail address</summary>
+[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+public sealed class OptionalEmailAttribute : ValidationAttribute
+{
+    public OptionalEmailAttribute() : base("Enter a valid email address, e.g. name@example.com.") { }
+    public override bool IsValid(object? value) =>
+        value is not string s || ContactFormat.IsValidEmail(s);
 }
 
 /// <summary>Data Annotation for domain/URL validation, scheme optional</summary>

@@ -114,6 +114,10 @@ public class OverviewPeopleTests : IDisposable
         editor.LastName = "Harte";
         editor.Positions = "Swiftwater liaison";
         editor.Status = MemberStatus.Probationary;
+        editor.Email = "zeb@";
+        Assert.True(editor.HasErrors);
+        editor.Email = "";
+        Assert.False(editor.HasErrors);
         editor.SaveCommand.Execute(null);
         Assert.Equal("OpenMembers", _nav.Last);
 
