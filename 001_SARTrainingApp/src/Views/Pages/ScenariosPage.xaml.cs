@@ -1,0 +1,16 @@
+using System.Windows.Controls;
+using SARTraining.App.ViewModels;
+
+namespace SARTraining.App.Views.Pages;
+
+public partial class ScenariosPage : Page
+{
+    /// <summary>
+    /// The supplied view model becomes the binding source for this page's XAML.
+    /// </summary>
+    public ScenariosPage(ScenariosViewModel viewModel)
+    {
+        InitializeComponent();
+        DataContext = viewModel;
+    }
+}
