@@ -2,6 +2,7 @@ using System.Runtime.CompilerServices;
 using Microsoft.Extensions.DependencyInjection;
 using SARTraining.App.ViewModels;
 using SARTraining.Core.Services;
+using UglyToad.PdfPig;
 
 namespace SARTraining.Tests.App;
 
@@ -70,6 +71,95 @@ public class LearningTests : IDisposable
             Assert.All(detail.Lessons, r => Assert.Equal("Completed", r.StatusLabel));
             Assert.Contains(sp.Vm<CertificationsViewModel>().Certifications, c => c.Name == "Wilderness Searcher I");
         }
+    }
+
+    /// <summary>The text of a one-page PDF, words joined by spaces.</summary>
+    private static string PdfText(string path)
+    {
+        using var pdf = PdfDocument.Open(path);
+        return string.Join(" ", Assert.Single(pdf.GetPages()).GetWords().Select(w => w.Text));
+    }
+
+    [Fact]
+    public void Certification_opens_its_certificate_and_the_pdf_exports()
+    {
+        using var sp = _ws.AppServices(_nav);
+        var user = sp.GetRequiredService<IUserService>().GetCurrentUser();
+        var list = sp.Vm<CertificationsViewModel>();
+        // The seed holds two active certifications, one expiring within 30 days and one expired.
+        Assert.Equal((2, 1, 1), (list.ActiveCount, list.ExpiringCount, list.ExpiredCount));
+
+        var ics = list.Certifications.Single(c => c.Name == "ICS-200");
+        list.OpenCertificateCommand.Execute(ics);
+        Assert.Equal($"OpenCertificate:{ics.CertificateId}", _nav.Last);
+
+        // The course that grants the certification gives the title and hours.
+        var vm = sp.Vm<CertificateViewModel>();
+        var course = CourseTitled(sp, "Incident Command System");
+        Assert.Equal((user.FullName, course.Title, course.EstimatedMinutes / 60.0, ics.CertificateId),
+            (vm.Preview.Info.RecipientName, vm.Preview.Info.CourseTitle, vm.Preview.Info.Hours, vm.Preview.Info.CertificateNumber));
+        Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, vm.Preview.QrPng[..4]);
+
+        var pdf = _ws.PathFor("certificate.pdf");
+        vm.ExportTo(pdf);
+        var text = PdfText(pdf);
+        foreach (var expected in new[] { user.FullName, course.Title, ics.CertificateId, vm.Preview.Template.Title })
+            Assert.Contains(expected, text);
+
+        vm.BackCommand.Execute(null);
+        Assert.Equal("OpenCertifications", _nav.Last);
+    }
+
+    [Fact]
+    public void Duplicated_template_set_active_is_the_one_a_certificate_uses()
+    {
+        Guid copyId;
+        using (var sp = _ws.AppServices(_nav))
+        {
+            var vm = sp.Vm<CertificateTemplatesViewModel>();
+            var original = vm.SelectedTemplate!;
+            Assert.True(vm.IsSelectedActive);
+
+            vm.DuplicateCommand.Execute(null);
+            var copy = vm.SelectedTemplate!;
+            Assert.Equal((2, original.Name + " (copy)"), (vm.Templates.Count, copy.Name));
+            Assert.False(vm.IsSelectedActive);
+            copy.Title = "Certificate of Merit";
+            vm.SaveCommand.Execute(null);
+            Assert.Equal("Certificate of Merit", vm.Preview!.Template.Title);
+            vm.SetActiveCommand.Execute(null);
+            Assert.True(vm.IsSelectedActive);
+            Assert.Equal(copy.Name, vm.ActiveName);
+            copyId = copy.Id;
+        }
+
+        using (var sp = _ws.AppServices(_nav))
+        {
+            _nav.OpenCertificate(sp.Vm<CertificationsViewModel>().Certifications[0]);
+            var cert = sp.Vm<CertificateViewModel>();
+            Assert.Equal(copyId, cert.Preview.Template.Id);
+            var pdf = _ws.PathFor("merit.pdf");
+            cert.ExportTo(pdf);
+            Assert.Contains("Certificate of Merit", PdfText(pdf));
+        }
+    }
+
+    [Fact]
+    public void Deleting_the_active_template_activates_the_first_and_the_last_one_stays()
+    {
+        using var sp = _ws.AppServices(_nav);
+        var vm = sp.Vm<CertificateTemplatesViewModel>();
+        var first = vm.SelectedTemplate!;
+        vm.CreateCommand.Execute(null);
+        vm.SetActiveCommand.Execute(null);
+
+        vm.DeleteCommand.Execute(null);
+        Assert.Same(first, Assert.Single(vm.Templates));
+        Assert.Same(first, vm.SelectedTemplate);
+        Assert.True(vm.IsSelectedActive);
+
+        vm.DeleteCommand.Execute(null);
+        Assert.Single(vm.Templates);
     }
 
     [Fact]
