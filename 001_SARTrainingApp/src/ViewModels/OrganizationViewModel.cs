@@ -29,7 +29,7 @@ public partial class OrganizationViewModel : ObservableValidator
     [ObservableProperty] private string _mailingAddress = string.Empty;
     [ObservableProperty] private string _physicalAddress = string.Empty;
     [ObservableProperty][PhoneNumber, NotifyDataErrorInfo] private string _phone = string.Empty;
-    [ObservableProperty][EmailAddress(ErrorMessage = "Enter a valid email address, e.g. name@example.com."), NotifyDataErrorInfo] private string _email = string.Empty;
+    [ObservableProperty][OptionalEmail, NotifyDataErrorInfo] private string _email = string.Empty;
     [ObservableProperty][WebUrl, NotifyDataErrorInfo] private string _website = string.Empty;
     [ObservableProperty] private string _presidentName = string.Empty;
     [ObservableProperty] private string _treasurerName = string.Empty;
