@@ -3,7 +3,7 @@ using QuestPDF.Helpers;
 using QuestPDF.Infrastructure;
 using SARTraining.Core.Models;
 using SARTraining.Core.Services;
-using static SARTraining.App.Services.TrainingReportExporter;
+using static SARTraining.App.Services.IncidentReportExporter;
 
 namespace SARTraining.App.Services;
 

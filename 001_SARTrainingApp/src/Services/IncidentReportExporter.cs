@@ -17,15 +17,15 @@ public class IncidentReportExporter : IIncidentReportExporter
     /// </summary>
     static IncidentReportExporter() => QuestPDF.Settings.License = LicenseType.Community;
 
-    private const string Ink = "#16324F";
-    private const string Accent = "#2F6FED";
-    private const string Muted = "#5A6B84";
+    internal const string Ink = "#16324F";
+    internal const string Accent = "#2F6FED";
+    internal const string Muted = "#5A6B84";
 
     /// <summary>
     /// Prints at most one decimal, dropping a trailing zero: 12.0 becomes "12", 3.25 becomes "3.3"
     /// (rounded).
     /// </summary>
-    private static string H(double v) => v.ToString("0.#");
+    internal static string H(double v) => v.ToString("0.#");
 
     /// <summary>ICS 214-style after-action summary for one incident.</summary>
     public void ExportAfterActionPdf(Incident inc, string filePath)
@@ -158,7 +158,7 @@ public class IncidentReportExporter : IIncidentReportExporter
     /// Fields holding a comma, quote or newline are wrapped in quotes with inner quotes doubled,
     /// e.g. a"b,c becomes "a""b,c". A carriage return alone does not trigger quoting.
     /// </summary>
-    private static string Csv(string v) => v.Contains(',') || v.Contains('"') || v.Contains('\n')
+    internal static string Csv(string v) => v.Contains(',') || v.Contains('"') || v.Contains('\n')
         ? "\"" + v.Replace("\"", "\"\"") + "\"" : v;
 
     public void ExportSummaryXlsx(IncidentReport r, string filePath)

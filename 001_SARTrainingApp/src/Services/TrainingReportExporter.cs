@@ -4,6 +4,7 @@ using QuestPDF.Helpers;
 using QuestPDF.Infrastructure;
 using SARTraining.Core.Models;
 using SARTraining.Core.Services;
+using static SARTraining.App.Services.IncidentReportExporter;
 
 namespace SARTraining.App.Services;
 
@@ -16,17 +17,6 @@ public class TrainingReportExporter : ITrainingReportExporter
     /// first.
     /// </summary>
     static TrainingReportExporter() => QuestPDF.Settings.License = LicenseType.Community;
-
-    internal const string Ink = "#16324F";
-    internal const string Accent = "#2F6FED";
-    internal const string Muted = "#5A6B84";
-
-    /// <summary>At most one decimal in the current culture: 12.0 becomes "12", 3.25 becomes "3.3".</summary>
-    internal static string H(double v) => v.ToString("0.#");
-
-    /// <summary>Fields holding a comma, quote or newline are quoted, with inner quotes doubled.</summary>
-    internal static string Csv(string v) => v.Contains(',') || v.Contains('"') || v.Contains('\n')
-        ? "\"" + v.Replace("\"", "\"\"") + "\"" : v;
 
     private static string Period(TrainingReport r) => $"{r.FromDate:MMM d, yyyy} – {r.ToDate:MMM d, yyyy}";
 

@@ -2,6 +2,7 @@ using ClosedXML.Excel;
 using QuestPDF.Fluent;
 using SARTraining.Core.Models;
 using SARTraining.Core.Services;
+using static SARTraining.App.Services.IncidentReportExporter;
 using static SARTraining.App.Services.TrainingReportExporter;
 
 namespace SARTraining.App.Services;
