@@ -139,6 +139,18 @@ public static class ServiceProviderExtensions
 {
     /// <summary>A view model built the way the container builds a transient one.</summary>
     public static T Vm<T>(this IServiceProvider sp) => ActivatorUtilities.CreateInstance<T>(sp);
+
+    /// <summary>Saves a gear item due for service every <paramref name="intervalDays"/>, last serviced that many days ago.</summary>
+    public static GearItem AddGear(this IServiceProvider sp, string name, int intervalDays, int servicedDaysAgo)
+    {
+        var gear = sp.GetRequiredService<IGearService>();
+        var item = gear.CreateNew();
+        item.Name = name;
+        item.ServiceIntervalDays = intervalDays;
+        item.LastServicedOn = DateTime.Today.AddDays(-servicedDaysAgo);
+        gear.Save(item);
+        return item;
+    }
 }
 
 /// <summary>

@@ -16,12 +16,7 @@ public class AppBuildTests : IDisposable
     public void Alerts_view_model_counts_each_severity()
     {
         using var sp = _ws.AppServices(_nav);
-        var gear = sp.GetRequiredService<IGearService>();
-        var item = gear.CreateNew();
-        item.Name = "Overdue litter";
-        item.ServiceIntervalDays = 30;
-        item.LastServicedOn = DateTime.Today.AddDays(-40);
-        gear.Save(item);
+        sp.AddGear("Overdue litter", 30, 40);
 
         var vm = sp.Vm<AlertsViewModel>();
         var all = sp.GetRequiredService<IAlertsService>().GetAlerts();

@@ -33,19 +33,14 @@ public class OverviewPeopleTests : IDisposable
         m.Status = MemberStatus.Probationary;
         m.Availability = AvailabilityStatus.OnCall;
         members.Save(m);
-        var gear = sp.GetRequiredService<IGearService>();
-        var item = gear.CreateNew();
-        item.Name = "Overdue litter";
-        item.ServiceIntervalDays = 30;
-        item.LastServicedOn = DateTime.Today.AddDays(-40);
-        gear.Save(item);
+        sp.AddGear("Overdue litter", 30, 40);
 
         var vm = sp.Vm<DashboardViewModel>();
         Assert.Equal(before.ActiveMemberCount + 1, vm.ActiveMemberCount);
         Assert.Equal(before.AvailableNowCount + 1, vm.AvailableNowCount);
         Assert.Equal(before.OnCallCount + 1, vm.OnCallCount);
         Assert.Equal(before.GearDueCount + 1, vm.GearDueCount);
-        var overdue = gear.MaintenanceDue().Count(i => i.MaintenanceStatus == MaintenanceDueStatus.Overdue);
+        var overdue = sp.GetRequiredService<IGearService>().MaintenanceDue().Count(i => i.MaintenanceStatus == MaintenanceDueStatus.Overdue);
         Assert.StartsWith($"{overdue} overdue", vm.GearDueSummary);
     }
 

@@ -16,19 +16,9 @@ public class CoreRuleTests : IDisposable
     public void Alerts_grade_overdue_gear_critical_and_due_soon_gear_a_warning()
     {
         using var sp = _ws.Services();
-        var gear = sp.GetRequiredService<IGearService>();
-        GearItem Add(string name, int daysAgo)
-        {
-            var item = gear.CreateNew();
-            item.Name = name;
-            item.ServiceIntervalDays = 100;
-            item.LastServicedOn = DateTime.Today.AddDays(-daysAgo);
-            gear.Save(item);
-            return item;
-        }
-        Add("Overdue litter", 103);
-        Add("Due radio harness", 95);
-        Add("Fresh helmet", 10);
+        sp.AddGear("Overdue litter", 100, 103);
+        sp.AddGear("Due radio harness", 100, 95);
+        sp.AddGear("Fresh helmet", 100, 10);
 
         var alerts = sp.GetRequiredService<IAlertsService>().GetAlerts().Where(a => a.Category == "Gear").ToList();
         var overdue = Assert.Single(alerts, a => a.Title.Contains("Overdue litter"));
