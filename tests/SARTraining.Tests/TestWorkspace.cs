@@ -1,3 +1,4 @@
+using System.Xml.Linq;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 using SARTraining.App.Services;
@@ -25,6 +26,14 @@ public sealed class TestWorkspace : IDisposable
 
     /// <summary>A path inside the workspace folder.</summary>
     public string PathFor(string fileName) => Path.Combine(Folder, fileName);
+
+    /// <summary>A page's XAML from the App's source, for markup that WPF, absent here, would load.</summary>
+    public static XDocument PageXaml(string page)
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "SARTraining.sln"))) dir = dir.Parent!;
+        return XDocument.Load(Path.Combine(dir.FullName, "001_SARTrainingApp", "src", "Views", "Pages", page + ".xaml"));
+    }
 
     /// <summary>The real licence service over the workspace's licence, trial and token files.</summary>
     public LicenseService License() =>

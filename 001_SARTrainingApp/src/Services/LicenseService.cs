@@ -56,6 +56,8 @@ public class LicenseService : ILicenseService
         else
         {
             _trialStartUtc = ReadTrialStart(trialPath);
+            // A start later than now (written while the clock ran ahead) counts as now.
+            if (_trialStartUtc > DateTime.UtcNow) _trialStartUtc = DateTime.UtcNow;
         }
         if (File.Exists(licensePath))
             _licence = Verify(File.ReadAllText(licensePath), out _);

@@ -12,6 +12,7 @@ namespace SARTraining.App.ViewModels;
 public partial class DroneEditorViewModel : ObservableObject
 {
     private readonly IDroneService _drones;
+    private readonly IPhotoService _photos;
     private readonly INavigationService _nav;
     private Guid _id;
     private bool _isArchived;
@@ -35,9 +36,10 @@ public partial class DroneEditorViewModel : ObservableObject
     /// <summary>The flight log, newest first.</summary>
     public ObservableCollection<FlightRow> Flights { get; } = new();
 
-    public DroneEditorViewModel(IDroneService drones, IMemberService members, IIncidentService incidents, INavigationService nav)
+    public DroneEditorViewModel(IDroneService drones, IMemberService members, IIncidentService incidents, IPhotoService photos, INavigationService nav)
     {
         _drones = drones;
+        _photos = photos;
         _nav = nav;
         Types = new ObservableCollection<DroneType>(Enum.GetValues<DroneType>());
         Statuses = new ObservableCollection<DroneStatus>(Enum.GetValues<DroneStatus>());
@@ -59,6 +61,7 @@ public partial class DroneEditorViewModel : ObservableObject
     public ObservableCollection<Incident?> Incidents { get; }
 
     public string Title => IsNew ? "New Drone" : string.IsNullOrWhiteSpace(Name) ? "Edit Drone" : Name;
+    public PhotoViewModel? Photo { get; private set; }
 
     partial void OnNameChanged(string value) => OnPropertyChanged(nameof(Title));
 
@@ -92,6 +95,9 @@ public partial class DroneEditorViewModel : ObservableObject
                 Pilot = Pilots.FirstOrDefault(m => m?.Id == f.PilotMemberId)!,
                 Incident = Incidents.FirstOrDefault(i => i?.Id == f.IncidentId)!,
             });
+        // The photo is keyed by the drone id, so only a saved drone has one.
+        if (!isNew) Photo = new PhotoViewModel(_photos, "Drone", d.Id);
+        OnPropertyChanged(nameof(Photo));
     }
 
     /// <summary>A new flight goes on top, flown today by the drone's assigned pilot.</summary>

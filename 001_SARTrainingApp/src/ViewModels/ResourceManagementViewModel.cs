@@ -38,7 +38,7 @@ public partial class ResourceManagementViewModel : ObservableObject
         Incidents = new ObservableCollection<Incident?> { null };
         foreach (var i in incidents.GetIncidents()) Incidents.Add(i);
         // ToDictionary throws on a duplicate Id, so incident ids from the service must be unique.
-        _incidentsById = incidents.GetIncidents().ToDictionary(i => i.Id);
+        _incidentsById = Incidents.OfType<Incident>().ToDictionary(i => i.Id);
 
         Reference = new ObservableCollection<NimsResourceDefinition>(_resources.ReferenceDefinitions());
 

@@ -114,6 +114,10 @@ public class AdministrationTests : IDisposable
         vm.DefaultDuesAmount = 40m;
         vm.SetUpDuesCommand.Execute(null);
         Assert.False(vm.HasNoDues);
+        Assert.Contains(Day.Year, vm.Years);
+        // The year box takes a typed year, so a year not yet listed can be chosen for set-up.
+        Assert.Contains(TestWorkspace.PageXaml("FinancePage").Descendants().Where(e => e.Name.LocalName == "ComboBox"),
+            e => (string?)e.Attribute("IsEditable") == "True" && (string?)e.Attribute("Text") == "{Binding SelectedYear}");
         var unpaid = vm.DuesUnpaidCount;
         vm.Dues[0].Status = DuesStatus.Paid;
 

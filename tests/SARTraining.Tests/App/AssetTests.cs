@@ -14,7 +14,7 @@ public class AssetTests : IDisposable
     private readonly NavRecorder _nav = new();
     public void Dispose() => _ws.Dispose();
 
-    // An editor opened on a saved gear item, vehicle or animal builds a PhotoViewModel, whose
+    // An editor opened on a saved gear item, vehicle, drone or animal builds a PhotoViewModel, whose
     // BitmapImage needs WPF; so those editors run here on new records, and the registration panel
     // the vehicle editor builds for a saved vehicle is built the same way by hand.
 
@@ -167,10 +167,13 @@ public class AssetTests : IDisposable
         var drone = Assert.Single(list.Drones);
         Assert.Equal(1.5, drone.TotalFlightHours);
         list.EditDroneCommand.Execute(drone);
-        var flight = Assert.Single(sp.Vm<DroneEditorViewModel>().Flights);
+        Assert.Equal($"OpenDroneEditor:{drone.Id}", _nav.Last);
+        var flight = Assert.Single(sp.GetRequiredService<IDroneService>().GetDrone(drone.Id)!.FlightLogs);
         Assert.Equal((row.Id, "North ridge", 90d), (flight.Id, flight.Location, flight.DurationMinutes));
-        Assert.Equal(row.Pilot.Id, flight.Pilot.Id);
-        Assert.Equal(row.Incident.Id, flight.Incident.Id);
+        Assert.Equal<(Guid?, Guid?)>((row.Pilot.Id, row.Incident.Id), (flight.PilotMemberId, flight.IncidentId));
+        // The editor of the saved drone, which builds a PhotoViewModel, shows its photo panel.
+        Assert.Contains(TestWorkspace.PageXaml("DroneEditorPage").Descendants(),
+            e => e.Name.LocalName == "PhotoCard" && (string?)e.Attribute("DataContext") == "{Binding Photo}");
     }
 
     [Fact]
@@ -185,12 +188,13 @@ public class AssetTests : IDisposable
         Assert.Equal("OpenCommunications", _nav.Last);
         Assert.DoesNotContain(sp.Vm<CommunicationsViewModel>().Radios, r => r.Id == ht.Id);
 
+        // A new drone has nothing to archive: the editor only leaves.
+        var drones = sp.GetRequiredService<IDroneService>().GetDrones().Count;
         _nav.OpenDroneEditor(Guid.NewGuid());
-        Assert.True(sp.Vm<DroneEditorViewModel>().IsNew);
-        var hawk = sp.GetRequiredService<IDroneService>().GetDrones()[0];
-        _nav.OpenDroneEditor(hawk.Id);
-        sp.Vm<DroneEditorViewModel>().ArchiveCommand.Execute(null);
+        var fresh = sp.Vm<DroneEditorViewModel>();
+        Assert.True(fresh.IsNew);
+        fresh.ArchiveCommand.Execute(null);
         Assert.Equal("OpenDrones", _nav.Last);
-        Assert.DoesNotContain(sp.Vm<DronesViewModel>().Drones, d => d.Id == hawk.Id);
+        Assert.Equal(drones, sp.Vm<DronesViewModel>().Drones.Count);
     }
 }

@@ -334,6 +334,7 @@ public class OperationsTests : IDisposable
         var request = back.Requests.Single(r => r.Id == requestId);
         Assert.Equal("Swiftwater team", request.Item);
         Assert.NotNull(request.Incident);
+        Assert.Contains(request.Incident, back.Incidents);
         Assert.Equal(openBefore + 1, back.OpenRequests);
 
         // ExportRr saves the row, asks for a path, then hands the id to the exporter.

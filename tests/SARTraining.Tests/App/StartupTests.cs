@@ -31,6 +31,9 @@ public class StartupTests : IDisposable
         var later = _ws.License();
         Assert.Equal(LicenseStatus.Trial, later.Status);
         Assert.Equal(LicenseService.TrialDays - 10, later.TrialDaysRemaining);
+
+        WriteTrialStart(-365);
+        Assert.Equal(LicenseService.TrialDays, _ws.License().TrialDaysRemaining);
     }
 
     [Fact]
