@@ -17,8 +17,6 @@ namespace SARTraining.App.Services;
 /// file). It is read and imported through <see cref="IFieldSyncService"/>, and the answer is the
 /// <see cref="SARTraining.Core.Models.FieldImportResult"/> as JSON; 400 when the body is not an
 /// incident packet.</item>
-/// <item><c>GET /packets/{incidentId}</c>: the packet JSON for an incident the station holds;
-/// 404 when it holds none.</item>
 /// </list>
 /// A raw socket listener is used because an HTTP.sys prefix on all addresses needs an
 /// administrator's URL reservation on Windows. The listener runs on pool threads, so it never
@@ -32,15 +30,13 @@ public sealed class LanSyncServer
     private const int MaxBodyBytes = 256 * 1024 * 1024;
 
     private readonly IFieldSyncService _fieldSync;
-    private readonly IIncidentService _incidents;
     private readonly object _gate = new();
     private TcpListener? _listener;
     private volatile string _pairingCode = NewCode();
 
-    public LanSyncServer(IFieldSyncService fieldSync, IIncidentService incidents)
+    public LanSyncServer(IFieldSyncService fieldSync)
     {
         _fieldSync = fieldSync;
-        _incidents = incidents;
     }
 
     public bool IsRunning => _listener != null;
@@ -162,12 +158,6 @@ public sealed class LanSyncServer
                     if (packet == null || packet.Kind != "incident" || packet.IncidentId == Guid.Empty)
                         return Error(HttpStatusCode.BadRequest, "Not an incident field packet.");
                     return (HttpStatusCode.OK, JsonSerializer.Serialize(_fieldSync.Import(packet)));
-                }
-                if (method == "GET" && path.StartsWith("/packets/", StringComparison.Ordinal))
-                {
-                    if (!Guid.TryParse(path["/packets/".Length..], out var id) || _incidents.GetIncident(id) == null)
-                        return Error(HttpStatusCode.NotFound, "No such incident at this station.");
-                    return (HttpStatusCode.OK, _fieldSync.ToJson(_fieldSync.BuildPacket(id, StationName)));
                 }
                 return Error(HttpStatusCode.NotFound, "Unknown request.");
             }

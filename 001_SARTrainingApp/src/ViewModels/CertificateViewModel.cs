@@ -1,7 +1,5 @@
-using System.Diagnostics;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Microsoft.Win32;
 using SARTraining.App.Services;
 using SARTraining.Core.Models;
 using SARTraining.Core.Services;
@@ -54,20 +52,8 @@ public partial class CertificateViewModel : ObservableObject
     public void ExportTo(string path) => _certificates.ExportPdf(Preview.Info, Preview.Template, path);
 
     [RelayCommand]
-    private void ExportPdf()
-    {
-        var dialog = new SaveFileDialog
-        {
-            Filter = "PDF document (*.pdf)|*.pdf",
-            FileName = $"Certificate_{Certification.CertificateId}.pdf",
-            InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments)
-        };
-        if (dialog.ShowDialog() != true) return;
-
-        ExportTo(dialog.FileName);
-        if (File.Exists(dialog.FileName))
-            Process.Start(new ProcessStartInfo(dialog.FileName) { UseShellExecute = true });
-    }
+    private void ExportPdf() =>
+        ExportFile.SaveAndOpen("PDF document (*.pdf)|*.pdf", $"Certificate_{Certification.CertificateId}.pdf", ExportTo);
 
     [RelayCommand]
     private void Back() => _nav.OpenCertifications();

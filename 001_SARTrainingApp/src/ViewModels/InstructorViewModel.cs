@@ -1,7 +1,5 @@
-using System.Diagnostics;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Microsoft.Win32;
 using SARTraining.Core.Models;
 using SARTraining.Core.Services;
 
@@ -66,19 +64,6 @@ public partial class InstructorViewModel : ObservableObject
     [RelayCommand]
     private void ExportPdf() => Export("PDF document (*.pdf)|*.pdf", "pdf");
 
-    private void Export(string filter, string extension)
-    {
-        var dialog = new SaveFileDialog
-        {
-            Filter = filter,
-            FileName = $"Instructor-Report_{Report.GeneratedOn:yyyyMMdd}.{extension}",
-            InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments)
-        };
-        if (dialog.ShowDialog() != true) return;
-
-        ExportTo(dialog.FileName);
-        // Opened with the program registered for its extension, only if the export wrote it.
-        if (File.Exists(dialog.FileName))
-            Process.Start(new ProcessStartInfo(dialog.FileName) { UseShellExecute = true });
-    }
+    private void Export(string filter, string extension) =>
+        ExportFile.SaveAndOpen(filter, $"Instructor-Report_{Report.GeneratedOn:yyyyMMdd}.{extension}", ExportTo);
 }

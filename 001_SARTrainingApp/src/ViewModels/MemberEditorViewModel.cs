@@ -56,20 +56,20 @@ public partial class MemberEditorViewModel : ObservableValidator
     private static readonly string[] MemberDocumentCategories =
         { "Application", "Waiver / Release", "ID / License", "Medical form", "Background check", "Certificate", "Agreement", "Other" };
 
-    [ObservableProperty][NotifyDataErrorInfo, Required(ErrorMessage = "First name is required.")]
+    [ObservableProperty, NotifyDataErrorInfo, Required(ErrorMessage = "First name is required.")]
     [NotifyPropertyChangedFor(nameof(Title))]
     private string _firstName = string.Empty;
 
-    [ObservableProperty][NotifyDataErrorInfo, Required(ErrorMessage = "Last name is required.")]
+    [ObservableProperty, NotifyDataErrorInfo, Required(ErrorMessage = "Last name is required.")]
     [NotifyPropertyChangedFor(nameof(Title))]
     private string _lastName = string.Empty;
 
     // Optional, but if something is entered it must be a full 10-digit phone number.
-    [ObservableProperty][NotifyDataErrorInfo, PhoneNumber]
+    [ObservableProperty, NotifyDataErrorInfo, PhoneNumber]
     private string _phone = string.Empty;
 
     // Optional, but if something is entered it must look like an email address.
-    [ObservableProperty][NotifyDataErrorInfo, OptionalEmail]
+    [ObservableProperty, NotifyDataErrorInfo, OptionalEmail]
     private string _email = string.Empty;
 
     [ObservableProperty] private string _address = string.Empty;
@@ -78,13 +78,13 @@ public partial class MemberEditorViewModel : ObservableValidator
     [ObservableProperty] private string _state = string.Empty;
 
     // Optional, but if something is entered it must be a 5-digit ZIP or ZIP+4.
-    [ObservableProperty][NotifyDataErrorInfo, PostalCode]
+    [ObservableProperty, NotifyDataErrorInfo, PostalCode]
     private string _postalCode = string.Empty;
 
     [ObservableProperty] private string _emergencyContactName = string.Empty;
 
     // Optional, but if something is entered it must be a full 10-digit phone number.
-    [ObservableProperty][NotifyDataErrorInfo, PhoneNumber]
+    [ObservableProperty, NotifyDataErrorInfo, PhoneNumber]
     private string _emergencyContactPhone = string.Empty;
     [ObservableProperty] private DateTime _joinDate = DateTime.Today;
     [ObservableProperty] private MemberStatus _status;

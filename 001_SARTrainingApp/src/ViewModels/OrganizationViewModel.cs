@@ -28,9 +28,9 @@ public partial class OrganizationViewModel : ObservableValidator
     [ObservableProperty] private DateTime? _incorporationDate;
     [ObservableProperty] private string _mailingAddress = string.Empty;
     [ObservableProperty] private string _physicalAddress = string.Empty;
-    [ObservableProperty][PhoneNumber, NotifyDataErrorInfo] private string _phone = string.Empty;
-    [ObservableProperty][OptionalEmail, NotifyDataErrorInfo] private string _email = string.Empty;
-    [ObservableProperty][WebUrl, NotifyDataErrorInfo] private string _website = string.Empty;
+    [ObservableProperty, PhoneNumber, NotifyDataErrorInfo] private string _phone = string.Empty;
+    [ObservableProperty, OptionalEmail, NotifyDataErrorInfo] private string _email = string.Empty;
+    [ObservableProperty, WebUrl, NotifyDataErrorInfo] private string _website = string.Empty;
     [ObservableProperty] private string _presidentName = string.Empty;
     [ObservableProperty] private string _treasurerName = string.Empty;
     [ObservableProperty] private string _authorityHavingJurisdiction = string.Empty;

@@ -35,7 +35,6 @@ public partial class TrainingCodesViewModel : ObservableObject
     [ObservableProperty] private string _name = string.Empty;
     [ObservableProperty] private string _category = string.Empty;
     [ObservableProperty] private bool _isRetired;
-    [ObservableProperty] private string _error = string.Empty;
 
     partial void OnShowRetiredChanged(bool value) => Reload(SelectedCode?.Id);
 
@@ -45,7 +44,6 @@ public partial class TrainingCodesViewModel : ObservableObject
         Name = value?.Name ?? string.Empty;
         Category = value?.Category ?? string.Empty;
         IsRetired = value?.IsRetired ?? false;
-        Error = string.Empty;
     }
 
     private void Reload(Guid? select)
@@ -73,20 +71,7 @@ public partial class TrainingCodesViewModel : ObservableObject
     {
         if (SelectedCode is not { } target)
             return;
-        var text = Code.Trim();
-        if (text.Length == 0)
-        {
-            Error = "A code is required.";
-            return;
-        }
-        // Pickers and sessions match codes case-insensitively, so a second entry with the same
-        // code would be ambiguous.
-        if (_training.GetCodes(true).Any(c => c.Id != target.Id && string.Equals(c.Code, text, StringComparison.OrdinalIgnoreCase)))
-        {
-            Error = $"The code {text} is already in the list.";
-            return;
-        }
-        target.Code = text;
+        target.Code = Code.Trim();
         target.Name = Name.Trim();
         target.Category = Category.Trim();
         target.IsRetired = IsRetired;

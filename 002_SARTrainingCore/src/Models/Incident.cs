@@ -83,7 +83,7 @@ public class Incident
 /// per-incident-type, per-responder, or per-agency breakdown — count plus the share of the period total.</summary>
 public class IncidentStatRow
 {
-    public string Label { get; set; } = string.Empty;
+    public string Label { get; init; } = string.Empty;
     public int Incidents { get; set; }
     public double Hours { get; set; }
     public double Miles { get; set; }

@@ -59,15 +59,6 @@ public class NavigationView : Control
             NavigationUIVisibility = NavigationUIVisibility.Hidden,
             Focusable = false,
         };
-        // Pages are reached through the menu, not a back stack; dropping journal entries also lets
-        // earlier page instances be released.
-        _frame.Navigated += (_, _) =>
-        {
-            while (_frame.CanGoBack)
-            {
-                _frame.RemoveBackEntry();
-            }
-        };
         Grid.SetColumn(_frame, 1);
 
         _root = new Grid();
@@ -113,29 +104,20 @@ public class NavigationView : Control
     /// Asks the page provider for a <paramref name="pageType"/> page, shows it in the content area and
     /// raises <see cref="Navigated"/>.
     /// </summary>
-    /// <param name="pageType">The page type to show.</param>
-    /// <param name="dataContext">When not <see langword="null"/> and the page is a
-    /// <see cref="FrameworkElement"/>, set as the page's DataContext.</param>
-    /// <returns><see langword="false"/> when no provider is set or it gives no page; otherwise
-    /// <see langword="true"/>.</returns>
-    public bool Navigate(Type pageType, object? dataContext = null)
+    /// <param name="pageType">The page type to show; nothing happens when no provider is set or it
+    /// gives no page.</param>
+    public void Navigate(Type pageType)
     {
         ArgumentNullException.ThrowIfNull(pageType);
 
         var page = _pageProvider?.GetPage(pageType);
         if (page is null)
         {
-            return false;
-        }
-
-        if (dataContext is not null && page is FrameworkElement element)
-        {
-            element.DataContext = dataContext;
+            return;
         }
 
         _frame.Navigate(page);
         Navigated?.Invoke(this, new NavigatedEventArgs(page));
-        return true;
     }
 
     /// <summary>

@@ -53,7 +53,7 @@ public class FieldSyncTests : IDisposable
     private Incident? Held(Guid id) => _sp.GetRequiredService<IIncidentService>().GetIncident(id);
 
     [Fact]
-    public async Task Field_sync_page_imports_a_posted_packet_and_hands_incidents_out()
+    public async Task Field_sync_page_imports_a_posted_packet()
     {
         var vm = _sp.Vm<FieldSyncViewModel>();
         Assert.False(vm.IsRunning);
@@ -68,11 +68,6 @@ public class FieldSyncTests : IDisposable
         var incident = Assert.IsType<Incident>(Held(id));
         Assert.Equal("Overdue hiker", incident.Title);
         Assert.Single(incident.Responders);
-
-        var fetched = await Send(HttpMethod.Get, $"/packets/{id}", vm.PairingCode);
-        var packet = _sp.GetRequiredService<IFieldSyncService>().FromJson(await fetched.Content.ReadAsStringAsync());
-        Assert.Equal("F-17", packet?.Number);
-        Assert.Equal(HttpStatusCode.NotFound, (await Send(HttpMethod.Get, $"/packets/{Guid.NewGuid()}", vm.PairingCode)).StatusCode);
 
         vm.StopCommand.Execute(null);
         Assert.False(vm.IsRunning);
@@ -90,7 +85,6 @@ public class FieldSyncTests : IDisposable
 
         foreach (var code in new[] { first, "000000x", null })
             Assert.Equal(HttpStatusCode.Forbidden, (await Send(HttpMethod.Post, "/packets", code, json)).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await Send(HttpMethod.Get, $"/packets/{id}", first)).StatusCode);
         Assert.Null(Held(id));
 
         Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/packets", _server.PairingCode, json)).StatusCode);
@@ -119,6 +113,6 @@ public class FieldSyncTests : IDisposable
             await Assert.ThrowsAsync<SocketException>(() => probe.ConnectAsync(IPAddress.Loopback, port));
 
         _server.Start(port);
-        Assert.Equal(HttpStatusCode.Forbidden, (await Send(HttpMethod.Get, "/packets/x", "wrong")).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await Send(HttpMethod.Post, "/packets", "wrong", "{}")).StatusCode);
     }
 }

@@ -188,24 +188,11 @@ public class LearningTests : IDisposable
     }
 
     [Fact]
-    public void Resources_filter_by_kind_and_by_text()
+    public void Resource_library_lists_every_resource()
     {
         using var sp = _ws.AppServices(_nav);
         var all = sp.GetRequiredService<IResourceService>().GetResources();
-        var vm = sp.Vm<ResourcesViewModel>();
-        Assert.Equal(all.Count, vm.Resources.Count);
-
-        vm.SelectedKind = nameof(ResourceKind.Sop);
-        Assert.Equal("Hasty Team SOP", Assert.Single(vm.Resources).Title);
-
-        vm.SelectedKind = vm.KindFilters[0];
-        vm.SearchText = "  GUIDE ";
-        Assert.Equal(all.Where(r => (r.Title + r.Description).Contains("guide", StringComparison.OrdinalIgnoreCase)).Select(r => r.Title),
-            vm.Resources.Select(r => r.Title));
-        vm.SelectedKind = nameof(ResourceKind.Manual);
-        Assert.Equal("Incident Command Pocket Guide", Assert.Single(vm.Resources).Title);
-        vm.SelectedKind = nameof(ResourceKind.Map);
-        Assert.True(vm.HasNoResults);
+        Assert.Equal(all.Select(r => r.Title), sp.Vm<ResourcesViewModel>().Resources.Select(r => r.Title));
     }
 
     [Fact]

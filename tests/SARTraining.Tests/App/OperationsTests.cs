@@ -147,21 +147,11 @@ public class OperationsTests : IDisposable
     }
 
     [Fact]
-    public void Training_codes_refuse_blank_and_duplicate_codes_and_a_retired_code_stays_on_its_session()
+    public void Retired_training_code_stays_on_its_session()
     {
         using var sp = _ws.AppServices(_nav);
         var training = sp.GetRequiredService<ITrainingService>();
         var vm = sp.Vm<TrainingCodesViewModel>();
-        var count = training.GetCodes(true).Count;
-
-        vm.AddCodeCommand.Execute(null);
-        vm.SaveCodeCommand.Execute(null);
-        Assert.NotEmpty(vm.Error);
-        vm.Code = "gs-100";
-        vm.SaveCodeCommand.Execute(null);
-        Assert.Contains("GS-100", vm.Error, StringComparison.OrdinalIgnoreCase);
-        Assert.Equal(count, training.GetCodes(true).Count);
-
         var session = training.CreateNew();
         session.Title = "Old nav course";
         session.TrainingCode = "NAV-100";

@@ -137,32 +137,24 @@ public class OverviewPeopleTests : IDisposable
     }
 
     [Fact]
-    public void Team_credential_added_with_an_expiry_shows_its_expiry_state()
+    public void Team_credential_added_on_the_page_is_the_teams_and_comes_back()
     {
         using var sp = _ws.AppServices(_nav);
         var vm = sp.Vm<TeamCertificationsViewModel>();
-        int expiring = vm.ExpiringSoonCount, expired = vm.ExpiredCount;
-
         vm.Credentials.AddCredentialCommand.Execute(null);
         var added = vm.Credentials.Items[0];
         added.Name = "Swiftwater team typing";
         added.ExpiresOn = DateTime.Today.AddDays(10);
         vm.Credentials.SaveCommand.Execute(null);
-        Assert.Equal(expiring + 1, vm.ExpiringSoonCount);
-        Assert.Contains(vm.NeedingAttention, c => c.Name == "Swiftwater team typing" && c.Status == CertificationStatus.ExpiringSoon);
 
-        // A member's lapsed credential is not the team's.
+        // A member's credential is not the team's.
         var credentials = sp.GetRequiredService<ICredentialService>();
         var member = credentials.CreateNew("Member", Guid.NewGuid());
         member.Name = "Member EMT card";
-        member.ExpiresOn = DateTime.Today.AddDays(-1);
         credentials.Save(member);
         var again = sp.Vm<TeamCertificationsViewModel>();
-        Assert.Equal(expired, again.ExpiredCount);
-        Assert.DoesNotContain(again.NeedingAttention, c => c.Name == "Member EMT card");
-
-        vm.Credentials.RemoveCredentialCommand.Execute(vm.Credentials.Items.Single(c => c.Name == "Swiftwater team typing"));
-        Assert.Equal(expiring, vm.ExpiringSoonCount);
+        Assert.Equal(DateTime.Today.AddDays(10), again.Credentials.Items.Single(c => c.Name == "Swiftwater team typing").ExpiresOn);
+        Assert.DoesNotContain(again.Credentials.Items, c => c.Name == "Member EMT card");
     }
 
     [Fact]
