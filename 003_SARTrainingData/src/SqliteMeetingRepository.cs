@@ -85,8 +85,9 @@ public class SqliteMeetingRepository : IMeetingRepository
         try
         {
             var m = JsonSerializer.Deserialize<Meeting>(e.Json, JsonOptions);
-            // The Date column wins over the date inside the JSON.
+            // The Id and Date columns win over the values inside the JSON.
             if (m != null) m.Date = e.Date;
+            if (m != null) m.Id = e.Id;
             return m;
         }
         catch

@@ -131,9 +131,10 @@ public class IncidentReportExporter : IIncidentReportExporter
         sb.AppendLine("Summary");
         sb.AppendLine("Metric,Value");
         sb.AppendLine($"Incidents,{r.TotalIncidents}");
-        // Totals use the same one-decimal format as the PDF so all outputs show matching figures.
-        sb.AppendLine($"Responder-Hours,{H(r.TotalResponderHours)}");
-        sb.AppendLine($"Miles,{H(r.TotalMiles)}");
+        // Totals use the same one-decimal format as the PDF so all outputs show matching figures,
+        // quoted through Csv where the culture writes a comma as the decimal separator.
+        sb.AppendLine($"Responder-Hours,{Csv(H(r.TotalResponderHours))}");
+        sb.AppendLine($"Miles,{Csv(H(r.TotalMiles))}");
         sb.AppendLine($"Responding Members,{r.RespondingMembers}");
 
         // Each section begins with a blank line and its own header row, so the file holds several
@@ -143,9 +144,9 @@ public class IncidentReportExporter : IIncidentReportExporter
             sb.AppendLine();
             sb.AppendLine(title);
             sb.AppendLine($"{key},Incidents,Hours,Miles");
-            // Only the label goes through Csv; the counts and hours are numbers, and H uses the
-            // current culture, which may write a comma as the decimal separator.
-            foreach (var s in rows) sb.AppendLine($"{Csv(s.Label)},{s.Incidents},{H(s.Hours)},{H(s.Miles)}");
+            // The counts are whole numbers; the hours and miles go through Csv with the label,
+            // because H uses the current culture, which may write a comma as the decimal separator.
+            foreach (var s in rows) sb.AppendLine($"{Csv(s.Label)},{s.Incidents},{Csv(H(s.Hours))},{Csv(H(s.Miles))}");
         }
         Section("By Type", "Type", r.ByType);
         Section("By Member", "Member", r.ByMember);

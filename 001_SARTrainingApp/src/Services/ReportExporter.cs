@@ -207,9 +207,9 @@ public class ReportExporter : IReportExporter
             cover.Cell(cr++, 1).Value = s.Title;
         cover.Columns().AdjustToContents();
 
-        // Names are tracked per workbook. Each section gets its own sheet, in section order, after
-        // the summary.
-        var used = new HashSet<string>();
+        // Names are tracked per workbook, ignoring case as Excel does, and start with the summary's.
+        // Each section gets its own sheet, in section order, after the summary.
+        var used = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "Summary" };
         foreach (var section in report.Sections)
         {
             var ws = wb.Worksheets.Add(SheetName(section.Title, used));

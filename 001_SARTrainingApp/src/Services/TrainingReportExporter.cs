@@ -42,14 +42,14 @@ public class TrainingReportExporter : ITrainingReportExporter
         sb.AppendLine("Summary");
         sb.AppendLine("Metric,Value");
         foreach (var (label, value) in Totals(r))
-            sb.AppendLine($"{label},{H(value)}");
+            sb.AppendLine($"{label},{Csv(H(value))}");
         // One stacked table per breakdown, each after a blank line with its own header row.
         foreach (var (title, key, rows) in Breakdowns(r))
         {
             sb.AppendLine();
             sb.AppendLine(title);
             sb.AppendLine($"{key},Sessions,Hours");
-            foreach (var row in rows) sb.AppendLine($"{Csv(row.Label)},{row.Sessions},{H(row.Hours)}");
+            foreach (var row in rows) sb.AppendLine($"{Csv(row.Label)},{row.Sessions},{Csv(H(row.Hours))}");
         }
         File.WriteAllText(filePath, sb.ToString(), System.Text.Encoding.UTF8);
     }

@@ -36,12 +36,12 @@ public class VolunteerHoursExporter : IVolunteerHoursExporter
         sb.AppendLine();
         sb.AppendLine("Summary");
         sb.AppendLine("Metric,Value");
-        foreach (var (label, value) in Totals(r)) sb.AppendLine($"{label},{H(value)}");
+        foreach (var (label, value) in Totals(r)) sb.AppendLine($"{label},{Csv(H(value))}");
         sb.AppendLine();
         sb.AppendLine("Members");
         sb.AppendLine(string.Join(",", Columns));
         foreach (var m in r.Rows)
-            sb.AppendLine($"{Csv(m.MemberName)},{H(m.TrainingHours)},{m.TrainingCount},{H(m.IncidentHours)},{m.IncidentCount},{H(m.OtherHours)},{H(m.Miles)},{H(m.TotalHours)}");
+            sb.AppendLine($"{Csv(m.MemberName)},{Csv(H(m.TrainingHours))},{m.TrainingCount},{Csv(H(m.IncidentHours))},{m.IncidentCount},{Csv(H(m.OtherHours))},{Csv(H(m.Miles))},{Csv(H(m.TotalHours))}");
         File.WriteAllText(path, sb.ToString(), System.Text.Encoding.UTF8);
     }
 

@@ -223,8 +223,9 @@ public partial class AnimalEditorViewModel : ObservableObject
                 System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(dialog.FileName)
                 { UseShellExecute = true });
         }
-        catch
+        catch (Exception ex)
         {
+            System.Windows.MessageBox.Show(ex.Message, "Export unit ID badge", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
         }
     }
 

@@ -125,9 +125,9 @@ public partial class AwardsViewModel : ObservableObject
     [RelayCommand]
     private void SaveAwards()
     {
-        // Only rows with a member and a title are real awards; anything less is
+        // Only rows with a title are real awards, with a member or "(none)"; an untitled row is
         // a half-filled draft and is skipped rather than saved as junk.
-        foreach (var row in Awards.Where(r => r.Member != null && !string.IsNullOrWhiteSpace(r.Title)))
+        foreach (var row in Awards.Where(r => !string.IsNullOrWhiteSpace(r.Title)))
         {
             _awards.SaveAward(row.ToAward());
         }

@@ -21,6 +21,7 @@ public partial class IncidentEditorViewModel : ObservableObject
     private readonly INavigationService _nav;
     private Guid _id;
     private bool _isArchived;
+    private DateTime? _closeTime;
 
     [ObservableProperty] private bool _isNew;
     [ObservableProperty] private string _number = string.Empty;
@@ -98,6 +99,7 @@ public partial class IncidentEditorViewModel : ObservableObject
         IsNew = isNew;
         _id = i.Id;
         _isArchived = i.IsArchived;
+        _closeTime = i.CloseTime;
         Number = i.Number;
         IncidentTitle = i.Title;
         Type = i.Type;
@@ -163,8 +165,9 @@ public partial class IncidentEditorViewModel : ObservableObject
             Type = Type,
             Status = Status,
             StartTime = StartTime,
+            // A stored close time is kept; one closed here gets start plus the longest responder hours.
             CloseTime = Status == IncidentStatus.Closed
-                ? StartTime.AddHours(Responders.Select(r => r.Hours).DefaultIfEmpty(0).Max())
+                ? _closeTime ?? StartTime.AddHours(Responders.Select(r => r.Hours).DefaultIfEmpty(0).Max())
                 : null,
             LocationName = LocationName.Trim(),
             Latitude = Latitude,
@@ -245,13 +248,14 @@ public partial class IncidentEditorViewModel : ObservableObject
         if (dialog.ShowDialog() != true) return;
         try
         {
-            // Any failure while building or writing the packet is swallowed, so the user gets no
-            // message and the file may be absent or partial.
+            // A failure while building or writing the packet is reported; the file may then be
+            // absent or partial.
             var packet = _fieldSync.BuildPacket(_id, "Station");
             File.WriteAllText(dialog.FileName, _fieldSync.ToJson(packet));
         }
-        catch
+        catch (Exception ex)
         {
+            System.Windows.MessageBox.Show(ex.Message, "Export field packet", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
         }
     }
 

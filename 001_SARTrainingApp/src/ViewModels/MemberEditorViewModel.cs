@@ -170,11 +170,11 @@ public partial class MemberEditorViewModel : ObservableValidator
 
         try
         {
-            // The file is opened only after it was written. A failure in either step is swallowed.
+            // The file is opened only after it was written. A failure in either step is reported.
             write(dialog.FileName);
             Process.Start(new ProcessStartInfo(dialog.FileName) { UseShellExecute = true });
         }
-        catch { /* couldn't write or open the file - stay on the editor */ }
+        catch (Exception ex) { ShowMessage(ex.Message, "Export ID badge", warning: true); }
     }
 
     [RelayCommand]

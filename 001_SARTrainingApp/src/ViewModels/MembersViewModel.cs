@@ -198,8 +198,9 @@ public partial class MembersViewModel : ObservableObject
             // Process.Start tries to run the file as a program.
             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(dialog.FileName) { UseShellExecute = true });
         }
-        catch
+        catch (Exception ex)
         {
+            System.Windows.MessageBox.Show(ex.Message, "Print ID badges", MessageBoxButton.OK, MessageBoxImage.Warning);
         }
     }
 }

@@ -69,9 +69,10 @@ public partial class PhotoViewModel : ObservableObject
             // shows what was actually stored.
             LoadPreview();
         }
-        catch
+        catch (Exception ex)
         {
             // Corrupt/unreadable file: leave the existing photo untouched rather than blanking it.
+            System.Windows.MessageBox.Show(ex.Message, "Choose a photo", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
         }
     }
 

@@ -73,18 +73,28 @@ public partial class SchedulerViewModel : ObservableObject
 
     public bool HasNoOnDuty => OnDutyToday.Count == 0;
 
-    private void Reload()
+    /// <summary>
+    /// Refreshes what is read from the stored entries and shifts. A grid that is not refilled keeps
+    /// its rows and their unsaved edits.
+    /// </summary>
+    private void Reload(bool refillEntries = true, bool refillDuty = true)
     {
         _entries = _availability.GetEntries().ToList();
 
-        Entries.Clear();
-        foreach (var entry in _entries)
-            Entries.Add(new AvailabilityRow(entry, Owners));
+        if (refillEntries)
+        {
+            Entries.Clear();
+            foreach (var entry in _entries)
+                Entries.Add(new AvailabilityRow(entry, Owners));
+        }
 
-        var shifts = _availability.GetShifts();
-        Duty.Clear();
-        foreach (var shift in shifts)
-            Duty.Add(new DutyRow(shift, Members));
+        if (refillDuty)
+        {
+            var shifts = _availability.GetShifts();
+            Duty.Clear();
+            foreach (var shift in shifts)
+                Duty.Add(new DutyRow(shift, Members));
+        }
 
         OnDutyToday.Clear();
         foreach (var shift in _availability.ShiftsOn(DateTime.Today))
@@ -161,19 +171,19 @@ public partial class SchedulerViewModel : ObservableObject
             return;
         _availability.DeleteShift(row.Id);
         Duty.Remove(row);
-        // Reload rebuilds every list from the service, so the removal also updates the on-duty
+        // Reload keeps the grids' other rows with their unsaved edits, and updates the on-duty
         // list, counts and board.
-        Reload();
+        Reload(refillEntries: false, refillDuty: false);
     }
 
     [RelayCommand]
     private void SaveRoster()
     {
         // Rows with a blank role are skipped and not saved; after Reload they vanish from the
-        // grid.
+        // grid, while the entries grid keeps its unsaved edits.
         foreach (var row in Duty.Where(r => !string.IsNullOrWhiteSpace(r.Role)))
             _availability.SaveShift(row.ToShift());
-        Reload();
+        Reload(refillEntries: false);
     }
 
     [RelayCommand]
@@ -186,17 +196,17 @@ public partial class SchedulerViewModel : ObservableObject
             return;
         _availability.DeleteEntry(row.Id);
         Entries.Remove(row);
-        Reload();
+        Reload(refillEntries: false, refillDuty: false);
     }
 
     [RelayCommand]
     private void SaveEntries()
     {
         // Entries without a chosen owner are not saved and are dropped when Reload refills the
-        // list.
+        // list; the duty grid keeps its unsaved edits.
         foreach (var row in Entries.Where(r => r.Owner != null))
             _availability.SaveEntry(row.ToEntry());
-        Reload();
+        Reload(refillDuty: false);
     }
 }
 

@@ -169,8 +169,8 @@ public partial class MainWindow : FluentWindow
             };
 
             // Clicking the active tab skips the menu rebuild but still returns to the area's first
-            // page.
-            button.Click += (_, _) => SelectArea(area, navigate: true);
+            // page; the click has unchecked that tab, so it is checked again first.
+            button.Click += (_, _) => { button.IsChecked = true; SelectArea(area, navigate: true); };
 
             // NavArea is a record, so this key uses value equality; area names are distinct, so
             // each area gets its own entry.

@@ -31,7 +31,7 @@ public class Credential
 
     /// <summary>Days until <see cref="ExpiresOn"/> — null when there's no expiration at all (a credential
     /// that doesn't expire), otherwise negative once expired.</summary>
-    public int? DaysUntilExpiration => ExpiresOn is { } d ? (int)Math.Ceiling((d - DateTime.Today).TotalDays) : null;
+    public int? DaysUntilExpiration => ExpiresOn is { } d ? (int)Math.Ceiling((d.Date - DateTime.Today).TotalDays) : null;
 
     /// <summary>At-a-glance status — purely computed off <see cref="DaysUntilExpiration"/>, never stored itself.
     /// <see cref="CertificationStatus.Pending"/> is never produced here.</summary>

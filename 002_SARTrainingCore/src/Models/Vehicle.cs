@@ -133,9 +133,9 @@ public class Vehicle
             // Mileage between the lowest and highest readings; e.g. readings 10000 and 10300 give
             // 300 miles.
             int miles = sorted[^1].Odometer!.Value - sorted[0].Odometer!.Value;
-            // Gallons come from every log entry, including ones without an odometer reading; e.g.
-            // 300 miles over 15 gallons gives 20.0 MPG.
-            double gallons = FuelLogs.Sum(f => f.Gallons);  // sum of all filled gallons
+            // Gallons come from the fill-ups after the lowest reading, which refilled the fuel burnt
+            // over the span; e.g. 300 miles over 15 gallons gives 20.0 MPG.
+            double gallons = sorted.Skip(1).Sum(f => f.Gallons);
             // Null when either the gallons or the mileage span is zero or negative, so there is
             // never a division by zero.
             return gallons > 0 && miles > 0 ? Math.Round(miles / gallons, 1) : null;

@@ -124,7 +124,8 @@ public class ResourceManagementService : IResourceManagementService
     }
 
     /// <summary>
-    /// Seeds sample data at most once per service instance, and only when the inventory is empty.
+    /// Seeds sample data at most once per service instance, and only when the inventory is empty;
+    /// the sample requests also need an empty request list.
     /// The flag is set before the count check, so an inventory that is later emptied is not
     /// reseeded.
     /// </summary>
@@ -162,11 +163,11 @@ public class ResourceManagementService : IResourceManagementService
             }
         });
 
+        // Sample requests are added only when none is stored, so real requests are never replaced.
+        if (_repo.GetRequests().Count > 0) return;
         // The sample requests link to the first active incident; with none, IncidentId stays null
         // and Resolve shows an empty incident name.
         var active = _incidents.GetIncidents().FirstOrDefault(i => i.Status == IncidentStatus.Active);
-        // This replaces the whole stored request list, not only the inventory, whenever the
-        // inventory was empty on first use.
         _repo.SaveRequests(new List<ResourceRequest>
         {
             new()

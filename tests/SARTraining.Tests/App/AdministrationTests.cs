@@ -75,11 +75,15 @@ public class AdministrationTests : IDisposable
         vm.AddAwardCommand.Execute(null);
         vm.Awards[0].Member = member;
         vm.Awards[0].Title = "Search of the Year";
+        // An award given to the team has the "(none)" member.
+        vm.AddAwardCommand.Execute(null);
+        vm.Awards[0].Title = "Unit citation";
         vm.SaveAwardsCommand.Execute(null);
 
         Assert.Equal(before + 1, vm.Recognition.Single(r => r.MemberId == member.Id).AwardCount);
-        Assert.Equal(presented + 1, vm.AwardsPresented);
+        Assert.Equal(presented + 2, vm.AwardsPresented);
         Assert.Contains(vm.Awards, a => a.Title == "Search of the Year" && a.Member == member);
+        Assert.Contains(vm.Awards, a => a.Title == "Unit citation" && a.Member == null);
     }
 
     [Fact]
@@ -103,6 +107,15 @@ public class AdministrationTests : IDisposable
         var report = sp.GetRequiredService<IVolunteerHoursService>().BuildReport(Day, Day);
         Assert.Equal(2, Assert.Single(report.Rows).OtherHours);
         Assert.Equal(member.Id, report.Rows[0].MemberId);
+
+        // A meeting stored with an empty id reads back with its row's id, so saving it again updates it.
+        var meetings = sp.GetRequiredService<IMeetingRepository>();
+        var count = meetings.Count();
+        meetings.Upsert(new Meeting { Id = Guid.Empty, Title = "Gear night", Date = Day });
+        var stored = meetings.GetAll().Single(m => m.Title == "Gear night");
+        Assert.NotEqual(Guid.Empty, stored.Id);
+        meetings.Upsert(stored);
+        Assert.Equal(count + 1, meetings.Count());
     }
 
     [Fact]
@@ -160,6 +173,10 @@ public class AdministrationTests : IDisposable
             Assert.StartsWith("%PDF", File.ReadAllText(pdf)[..8]);
             using var book = new XLWorkbook(xlsx);
             Assert.Equal(new[] { "Summary", "Membership", "Finances" }, book.Worksheets.Select(w => w.Name));
+            // A section named like the summary sheet, or like another but for case, gets a numbered sheet.
+            exporter.ExportExcel(new BuiltReport { Sections = { new() { Title = "Summary" }, new() { Title = "Finances" }, new() { Title = "FINANCES" } } }, xlsx);
+            using var renamed = new XLWorkbook(xlsx);
+            Assert.Equal(new[] { "Summary", "Summary 2", "Finances", "FINANCES 2" }, renamed.Worksheets.Select(w => w.Name));
 
             vm.TemplateName = "Board pack";
             vm.SaveTemplateCommand.Execute(null);

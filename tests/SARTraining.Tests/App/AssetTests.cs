@@ -105,6 +105,12 @@ public class AssetTests : IDisposable
 
         var back = new CredentialsViewModel(credentials, "Vehicle", vehicle.Id);
         Assert.Equal("State registration", Assert.Single(back.Items).Name);
+
+        // Mileage is 300 miles on the 15 gallons filled after the first reading; a fill-up with no
+        // reading is left out.
+        var fuelled = new Vehicle { FuelLogs = { new() { Odometer = 10000, Gallons = 12 }, new() { Odometer = 10150, Gallons = 5 },
+            new() { Gallons = 3 }, new() { Odometer = 10300, Gallons = 10 } } };
+        Assert.Equal(20.0, fuelled.AvgMpg);
     }
 
     [Fact]

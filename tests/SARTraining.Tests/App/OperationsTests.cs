@@ -1,3 +1,4 @@
+using System.Globalization;
 using Microsoft.Extensions.DependencyInjection;
 using SARTraining.App.Services;
 using SARTraining.App.ViewModels;
@@ -51,6 +52,21 @@ public class OperationsTests : IDisposable
         Assert.True(again.Board.Single(b => b.Name == member.FullName).IsAvailable);
         Assert.Contains(again.OnDutyToday, s => s.Role == "Duty officer" && s.MemberName == member.FullName);
         Assert.Contains(again.Duty, d => d.Member?.Id == member.Id);
+
+        // Removing a stored row keeps the rows and edits not saved yet in both grids.
+        var vacation = again.Entries.Single(e => e.Owner?.Id == member.Id && e.StartDate == Day);
+        again.AddShiftCommand.Execute(null);
+        var standby = again.Duty[^1];
+        standby.Role = "Standby";
+        again.AddEntryCommand.Execute(null);
+        var pending = again.Entries[^1];
+        pending.Note = "Back at noon";
+        var assigned = again.Duty.Single(d => d.Member?.Id == member.Id && d.EndDate == DateTime.Today);
+        again.RemoveShiftCommand.Execute(assigned);
+        again.RemoveEntryCommand.Execute(vacation);
+        Assert.DoesNotContain(again.OnDutyToday, s => s.Id == assigned.Id);
+        Assert.Contains(standby, again.Duty);
+        Assert.Contains(pending, again.Entries);
     }
 
     [Fact]
@@ -210,6 +226,19 @@ public class OperationsTests : IDisposable
         Assert.Equal(before.TotalResponderHours + 6.5, after.TotalResponderHours, 3);
         list.EditIncidentCommand.Execute(listed);
         Assert.Equal($"OpenIncidentEditor:{listed.Id}", _nav.Last);
+
+        // Where the culture writes 6,5 the CSV summary quotes the figure, so the columns hold.
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = comma;
+        var report = sp.GetRequiredService<IIncidentService>().BuildReport(DateTime.Today, DateTime.Today);
+        var csv = _ws.PathFor("incidents.csv");
+        try { sp.GetRequiredService<IIncidentReportExporter>().ExportSummaryCsv(report, csv); }
+        finally { CultureInfo.CurrentCulture = culture; }
+        var lines = File.ReadAllLines(csv);
+        Assert.Contains("Responder-Hours,\"6,5\"", lines);
+        Assert.Contains(lines, l => l.StartsWith(roster[1].FullName + ",") && l.Contains(",\"2,5\","));
     }
 
     [Fact]
@@ -331,6 +360,12 @@ public class OperationsTests : IDisposable
         var path = _ws.PathFor("ICS-213RR.pdf");
         again.GetRequiredService<IResourceRequestExporter>().Export(requestId, path);
         Assert.StartsWith("%PDF", File.ReadAllText(path)[..4]);
+
+        // With the inventory emptied, the next start seeds the inventory again and keeps the requests.
+        var resources = again.GetRequiredService<IResourceManagementService>();
+        foreach (var item in resources.GetInventory()) resources.DeleteResource(item.Id);
+        using var third = _ws.AppServices(_nav);
+        Assert.Contains(third.GetRequiredService<IResourceManagementService>().GetRequests(), r => r.Id == requestId);
     }
 
     [Fact]
