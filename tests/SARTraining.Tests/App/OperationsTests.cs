@@ -228,11 +228,11 @@ public class OperationsTests : IDisposable
         Assert.Equal($"OpenIncidentEditor:{listed.Id}", _nav.Last);
 
         // Where the culture writes 6,5 the CSV summary quotes the figure, so the columns hold.
+        var report = sp.GetRequiredService<IIncidentService>().BuildReport(DateTime.Today, DateTime.Today);
         var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
         comma.NumberFormat.NumberDecimalSeparator = ",";
         var culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = comma;
-        var report = sp.GetRequiredService<IIncidentService>().BuildReport(DateTime.Today, DateTime.Today);
         var csv = _ws.PathFor("incidents.csv");
         try { sp.GetRequiredService<IIncidentReportExporter>().ExportSummaryCsv(report, csv); }
         finally { CultureInfo.CurrentCulture = culture; }
