@@ -18,7 +18,7 @@ public class Enrollment
     /// <summary>0–1, not 0–100 — <see cref="PercentComplete"/> scales it for display.</summary>
     public double Progress { get; set; }
     public DateTime? LastAccessed { get; set; }
-    /// <summary>Ids of the sections completed in this course; set membership = "done".  Not a scored grade.</summary>
+    /// <summary>Ids of the lessons completed in this course; set membership = "done".  Not a scored grade.</summary>
     public HashSet<Guid> CompletedLessonIds { get; set; } = new();
 
     public Guid? CurrentLessonId { get; set; }

@@ -62,10 +62,10 @@ public class DeploymentAnalyticsService : IDeploymentAnalyticsService
     {
         // Months are counted inclusively. Jan 2023 to Jun 2024 gives 12 + 6 - 1 + 1 = 18, which
         // stays monthly. Jan 2023 to Jul 2024 gives 19, which switches to years.
-        var byMonth = (to.Year - from.Year) * 12 + to.Month - from.Month + 1;
+        var monthSpan = (to.Year - from.Year) * 12 + to.Month - from.Month + 1;
         var points = new List<DeploymentTrendPoint>();
 
-        if (byMonth > 18)
+        if (monthSpan > 18)
         {
             for (var y = from.Year; y <= to.Year; y++)
             {

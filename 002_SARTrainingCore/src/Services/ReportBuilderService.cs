@@ -147,9 +147,9 @@ public class ReportBuilderService : IReportBuilderService
     {
         // A single report for the whole range feeds both the KPIs and the per-member table.
         var report = _hours.BuildReport(from, to);
-        var byType = new ReportTable { Title = "Hours by member", Columns = { "Member", "Training", "Incident", "Other", "Total" } };
+        var byMember = new ReportTable { Title = "Hours by member", Columns = { "Member", "Training", "Incident", "Other", "Total" } };
         foreach (var row in report.Rows)
-            byType.Rows.Add([row.MemberName, N(row.TrainingHours), N(row.IncidentHours), N(row.OtherHours), N(row.TotalHours)]);
+            byMember.Rows.Add([row.MemberName, N(row.TrainingHours), N(row.IncidentHours), N(row.OtherHours), N(row.TotalHours)]);
 
         var points = Buckets(from, to, g)
             .Select(b => new ReportPoint(b.Label, _hours.BuildReport(b.From, b.To).TotalHours))
@@ -167,7 +167,7 @@ public class ReportBuilderService : IReportBuilderService
                 new("Other", N(report.OtherHours)),
                 new("Members credited", report.MembersCredited.ToString()),
             },
-            Tables = { byType },
+            Tables = { byMember },
             Chart = new ReportChart { Title = "Volunteer hours", Points = points, ValueLabel = "Hours", Format = "0.#" },
         };
     }
