@@ -16,7 +16,7 @@ namespace SARTraining.App
         private IServiceProvider? _services;
 
         /// <summary>
-        /// Only valid after line 59 in OnStartup has built the provider. Before that the field is
+        /// Only valid after OnStartup has built the provider. Before that the field is
         /// null despite the null-forgiving operator.
         /// </summary>
         public static IServiceProvider Services =>
@@ -45,7 +45,7 @@ namespace SARTraining.App
 
             // Each dialog below (activation, terms, login) is the only open window while it runs.
             // Under the default mode, closing it would end the application before the main window
-            // exists. Explicit shutdown keeps the process alive until line 94 switches the mode.
+            // exists. Explicit shutdown keeps the process alive until the mode is switched below.
             ShutdownMode = System.Windows.ShutdownMode.OnExplicitShutdown;
 
             try

@@ -96,21 +96,21 @@ public partial class CalendarViewModel : ObservableObject
 
     private void Refresh()
     {
-        var a = AnchorDate.Date;
-        var month = new DateTime(a.Year, a.Month, 1);
+        var anchor = AnchorDate.Date;
+        var month = new DateTime(anchor.Year, anchor.Month, 1);
         var (from, to) = ViewMode switch
         {
-            CalendarViewMode.Week => (StartOfWeek(a), StartOfWeek(a).AddDays(6)),
-            CalendarViewMode.Day => (a, a),
-            CalendarViewMode.Year => (new DateTime(a.Year, 1, 1), new DateTime(a.Year, 12, 31)),
+            CalendarViewMode.Week => (StartOfWeek(anchor), StartOfWeek(anchor).AddDays(6)),
+            CalendarViewMode.Day => (anchor, anchor),
+            CalendarViewMode.Year => (new DateTime(anchor.Year, 1, 1), new DateTime(anchor.Year, 12, 31)),
             _ => (month, month.AddMonths(1).AddDays(-1)),
         };
         PeriodTitle = ViewMode switch
         {
             CalendarViewMode.Week => $"{from:MMM d} – {to:MMM d, yyyy}",
-            CalendarViewMode.Day => $"{a:dddd, MMMM d, yyyy}",
-            CalendarViewMode.Year => $"{a:yyyy}",
-            _ => $"{a:MMMM yyyy}",
+            CalendarViewMode.Day => $"{anchor:dddd, MMMM d, yyyy}",
+            CalendarViewMode.Year => $"{anchor:yyyy}",
+            _ => $"{anchor:MMMM yyyy}",
         };
 
         // The month and year grids also show the adjacent months' days that complete their weeks.
@@ -146,7 +146,7 @@ public partial class CalendarViewModel : ObservableObject
             case CalendarViewMode.Year:
                 for (int m = 1; m <= 12; m++)
                 {
-                    var first = new DateTime(a.Year, m, 1);
+                    var first = new DateTime(anchor.Year, m, 1);
                     MiniMonths.Add(new CalendarMiniMonth
                     {
                         Month = first,

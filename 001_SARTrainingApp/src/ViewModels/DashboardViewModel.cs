@@ -144,7 +144,7 @@ public partial class DashboardViewModel : ObservableObject
 
     [RelayCommand] private void OpenRoster() => _nav.OpenMembers();
 
-    [RelayCommand] private void OpenGear() => _nav.Navigate(typeof(MaintenancePage));
+    [RelayCommand] private void OpenMaintenance() => _nav.Navigate(typeof(MaintenancePage));
 
     [RelayCommand] private void OpenTraining() => _nav.OpenTraining();
 

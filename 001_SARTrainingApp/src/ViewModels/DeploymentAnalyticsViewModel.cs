@@ -80,31 +80,31 @@ public partial class DeploymentAnalyticsViewModel : ObservableObject
     private void Reload()
     {
         var (from, to) = Range(SelectedPeriod);
-        var a = _analytics.Build(from, to, SelectedPeriod);
+        var analytics = _analytics.Build(from, to, SelectedPeriod);
 
-        PeriodLabel = a.PeriodLabel;
-        TotalRuns = a.TotalRuns;
-        TotalHours = a.TotalResponderHours.ToString("0.#");
-        TotalMiles = a.TotalMiles.ToString("0.#");
-        RespondingMembers = a.RespondingMembers;
-        AvgResponders = a.AvgRespondersPerRun.ToString("0.0");
-        AvgDuration = a.AvgDurationHours.ToString("0.0") + " h";
-        ClosedPct = a.ClosedRunsPct.ToString("0") + "%";
-        BusiestType = a.BusiestType;
-        TopResponder = a.TopResponder;
-        HasData = a.HasData;
+        PeriodLabel = analytics.PeriodLabel;
+        TotalRuns = analytics.TotalRuns;
+        TotalHours = analytics.TotalResponderHours.ToString("0.#");
+        TotalMiles = analytics.TotalMiles.ToString("0.#");
+        RespondingMembers = analytics.RespondingMembers;
+        AvgResponders = analytics.AvgRespondersPerRun.ToString("0.0");
+        AvgDuration = analytics.AvgDurationHours.ToString("0.0") + " h";
+        ClosedPct = analytics.ClosedRunsPct.ToString("0") + "%";
+        BusiestType = analytics.BusiestType;
+        TopResponder = analytics.TopResponder;
+        HasData = analytics.HasData;
 
         // Incident-type bars and month bars are scaled by run count; responder and agency bars are
         // scaled by hours.
-        Fill(ByType, a.ByType.Select(t => (t.Label, t.Incidents, t.Hours, t.Miles)),
-             t => (double)t.Item2);
-        Fill(TopResponders, a.TopResponders.Select(t =>
-            (t.Label, t.Incidents, t.Hours, t.Miles)), t => t.Item3);
-        Fill(ByAgency, a.ByAgency.Select(t => (t.Label, t.Incidents, t.Hours, t.Miles)),
-             t => t.Item3);
+        Fill(ByType, analytics.ByType.Select(t => (t.Label, t.Incidents, t.Hours, t.Miles)),
+             t => (double)t.Runs);
+        Fill(TopResponders, analytics.TopResponders.Select(t =>
+            (t.Label, t.Incidents, t.Hours, t.Miles)), t => t.Hours);
+        Fill(ByAgency, analytics.ByAgency.Select(t => (t.Label, t.Incidents, t.Hours, t.Miles)),
+             t => t.Hours);
         // Month rows carry no mileage, so zero is passed for Miles.
-        Fill(ByMonth, a.ByMonth.Select(p => (p.Label, p.Runs, p.Hours, 0.0)),
-             t => (double)t.Item2);
+        Fill(ByMonth, analytics.ByMonth.Select(p => (p.Label, p.Runs, p.Hours, 0.0)),
+             t => (double)t.Runs);
     }
 
     /// <summary>Fills a bar collection; magnitude() picks the bar's measure.</summary>

@@ -157,7 +157,7 @@ public partial class IncidentEditorViewModel : ObservableObject
 
     private Incident BuildIncident()
     {
-        var incident = new Incident
+        return new Incident
         {
             Id = _id,
             Number = Number.Trim(),
@@ -190,7 +190,6 @@ public partial class IncidentEditorViewModel : ObservableObject
                 Miles = r.Miles
             }).ToList()
         };
-        return incident;
     }
 
     [RelayCommand]

@@ -61,10 +61,10 @@ public partial class PhotoViewModel : ObservableObject
         if (dlg.ShowDialog() != true) return;
         try
         {
-            // Process returns the full image and a preview; 256 and 1400 are passed as given, and
+            // Process returns a thumbnail and the full image; 256 and 1400 are passed as given, and
             // the result is stored as PNG.
-            var (full, preview) = ImageProcessing.Process(File.ReadAllBytes(dlg.FileName), 256, 1400);
-            _photos.SetPhoto(_ownerType, _ownerId, "image/png", full, preview);
+            var (thumbnail, full) = ImageProcessing.Process(File.ReadAllBytes(dlg.FileName), 256, 1400);
+            _photos.SetPhoto(_ownerType, _ownerId, "image/png", thumbnail, full);
             // The preview is reloaded from the service instead of from local bytes, so the view
             // shows what was actually stored.
             LoadPreview();

@@ -55,8 +55,7 @@ public partial class VehicleEditorViewModel : ObservableObject
         Drivers = new ObservableCollection<Member?> { null };
         foreach (var mem in members.GetMembers()) Drivers.Add(mem);
 
-        var pending = nav.PendingVehicleId;
-        var existing = pending is { } id ? vehicles.GetVehicle(id) : null;
+        var existing = nav.PendingVehicleId is { } id ? vehicles.GetVehicle(id) : null;
         // A missing pending id, or an id the service no longer finds, opens a fresh vehicle in new
         // mode.
         Load(existing ?? vehicles.CreateNew(), existing is null);
