@@ -32,7 +32,7 @@ public sealed class TestWorkspace : IDisposable
     {
         var dir = new DirectoryInfo(AppContext.BaseDirectory);
         while (!File.Exists(Path.Combine(dir.FullName, "SARTraining.sln"))) dir = dir.Parent!;
-        return XDocument.Load(Path.Combine(dir.FullName, "001_SARTrainingApp", "src", "Views", "Pages", page + ".xaml"));
+        return XDocument.Load(Path.Combine(dir.FullName, "src", "SARTraining.App", "Views", "Pages", page + ".xaml"));
     }
 
     /// <summary>The real licence service over the workspace's licence, trial and token files.</summary>
